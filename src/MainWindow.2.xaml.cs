@@ -1,0 +1,535 @@
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data.OleDb;
+using System.Drawing.Imaging;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using WpfAnimatedGif;
+
+namespace FileToMySQL
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public ResourceDictionary CloseTabGrey = new ResourceDictionary();
+        public ResourceDictionary CheckMarkTab = new ResourceDictionary();
+        public ResourceDictionary ErrorCrossTab = new ResourceDictionary();
+        public TransferSession CurrentSession;
+
+        private void thisCheck_Unchecked(object sender, RoutedEventArgs e)
+        {
+            CurrentSession.UseWindowsAuthentication = false;
+            if (CurrentSession.txtUsername != null)
+            {
+                CurrentSession.txtUsername.IsEnabled = true;
+            }
+
+            if (CurrentSession.txtPassword != null)
+            {
+                CurrentSession.txtPassword.IsEnabled = true;
+            }
+        }
+
+        private void thisCheck_Checked(object sender, RoutedEventArgs e)
+        {
+            CurrentSession.UseWindowsAuthentication = true;
+            if (CurrentSession.txtUsername != null)
+            {
+                CurrentSession.txtUsername.IsEnabled = false;
+            }
+
+            if (CurrentSession.txtPassword != null)
+            {
+                CurrentSession.txtPassword.IsEnabled = false;
+            }
+        }
+
+        public void TestConnection_Click(object sender, RoutedEventArgs e)
+        {
+            CurrentSession.lblDataBaseCurrentAction.Content = "Please Wait";
+            CurrentSession.imgDataBaseCurrentAction.Width = 23;
+            CurrentSession.imgDataBaseCurrentAction.Height = 23;
+            BitmapImage loadingImage = new BitmapImage();
+            loadingImage.BeginInit();
+            loadingImage.UriSource = new Uri("pack://application:,,,/Resources/image-ring_8.gif");
+            loadingImage.EndInit();
+            ImageBehavior.SetAnimatedSource(CurrentSession.imgDataBaseCurrentAction, loadingImage);
+            CurrentSession.ConnectionTestWorker = new BackgroundWorker();
+            CurrentSession.ConnectionTestWorker.DoWork += ConnectionTestWorker_DoWork;
+            CurrentSession.ConnectionTestWorker.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// Runs on a worker thread, so every read or write of a control goes through that control's
+        /// Dispatcher. The three text fields are copied into the session first, so the connection
+        /// string is built from plain strings and not from the controls.
+        /// </summary>
+        private void ConnectionTestWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            DataTransfer.DbTools tmpDbTools = new DataTransfer.DbTools();
+            // Dispatcher.Invoke blocks until the UI thread has run the copy, so strServerName
+            // holds the current text before line 81 reads it.
+            CurrentSession.txtServerName.Dispatcher.Invoke(() => { CurrentSession.strServerName = CurrentSession.txtServerName.Text; });
+            CurrentSession.txtUsername.Dispatcher.Invoke(() => { CurrentSession.strUsername = CurrentSession.txtUsername.Text; });
+            CurrentSession.txtPassword.Dispatcher.Invoke(() => { CurrentSession.strPassword = CurrentSession.txtPassword.Password; });
+            string strServer = CurrentSession.strServerName;
+            string strUser = CurrentSession.strUsername;
+            string strPass = CurrentSession.strPassword;
+            // Both settings are passed as text into the connection string: 600 pooled connections
+            // at most, and 5 seconds before an attempt gives up. A short timeout keeps the spinner
+            // from running long on an unreachable server.
+            string strMaximumPoolSize = "600";
+            string strConnectionTimeout = "5";
+            string strConn = "SERVER=" + strServer + ";User Id=" + strUser + ";Password=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
+            strConn = "SERVER=" + strServer + ";User Id=" + strUser + ";Password=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
+            // With Windows authentication the string carries no user or password, so whatever is
+            // in those fields is ignored. An example result is "Integrated
+            // Security=true;SERVER=host;Max Pool Size=600;Connect Timeout=5".
+            if (CurrentSession.UseWindowsAuthentication)
+            {
+                strConn = "Integrated Security=true;SERVER=" + strServer + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
+            }
+
+            // A separate DbTools instance is used here, so a test never replaces the session's own
+            // connection in CurrentSession.thisDBTools.
+            tmpDbTools.ConnectionStr = strConn;
+            tmpDbTools.Connect();
+
+            if (tmpDbTools.IsConnected)
+            {
+                // One UI-thread call swaps the status marks and rebuilds the spinner image. The
+                // grid changes happen in a fixed order, and no other thread touches the grid in
+                // between.
+                CurrentSession.thisGrid3_0.Dispatcher.Invoke(() =>
+                {
+                    // The check mark is added only when none is shown, so repeated successful
+                    // tests do not stack marks in cell (1,2). Any error cross in that cell is
+                    // removed first.
+                    if (CurrentSession.thisCMB2 == null)
+                    {
+                        CurrentSession.thisGrid3_0.Children.Remove(CurrentSession.thisCMB3);
+                        var checkMarkTabResource = CheckMarkTab["CheckMarkButton"] as Style;
+                        CurrentSession.thisCMB2 = new CheckMarkButton();
+                        CurrentSession.thisCMB2.HorizontalAlignment = HorizontalAlignment.Left;
+                        CurrentSession.thisCMB2.VerticalAlignment = VerticalAlignment.Center;
+                        CurrentSession.thisCMB2.Style = checkMarkTabResource;
+                        CurrentSession.thisCMB2.Width = 15;
+                        CurrentSession.thisCMB2.Height = 15;
+
+                        CurrentSession.thisCMB2.IsEnabled = true;
+                        CurrentSession.thisCMB2.Name = "checkMbCon";
+                        Grid.SetRow(CurrentSession.thisCMB2, 1);
+                        Grid.SetColumn(CurrentSession.thisCMB2, 2);
+                        CurrentSession.thisGrid3_0.Children.Add(CurrentSession.thisCMB2);
+                    }
+
+                    // The spinner Image is thrown away and a new, empty one is placed at row 2,
+                    // column 1. Later calls must read CurrentSession.imgDataBaseCurrentAction
+                    // again, because the old reference no longer sits in the grid.
+                    CurrentSession.thisGrid3_0.Children.Remove(CurrentSession.imgDataBaseCurrentAction);
+                    CurrentSession.imgDataBaseCurrentAction = new Image();
+                    CurrentSession.imgDataBaseCurrentAction.Width = 23;
+                    CurrentSession.imgDataBaseCurrentAction.Height = 23;
+                    CurrentSession.imgDataBaseCurrentAction.HorizontalAlignment = HorizontalAlignment.Left;
+                    CurrentSession.thisGrid3_0.Children.Add(CurrentSession.imgDataBaseCurrentAction);
+                    Grid.SetRow(CurrentSession.imgDataBaseCurrentAction, 2);
+                    Grid.SetColumn(CurrentSession.imgDataBaseCurrentAction, 1);
+                    CurrentSession.lblDataBaseCurrentAction.Content = "";
+                });
+                CurrentSession.lblConnectionTestResult.Dispatcher.Invoke(() => { CurrentSession.lblConnectionTestResult.Content = "Success"; });
+                // These calls run after the grid call has returned, so they act on the new Image
+                // created above.
+                CurrentSession.imgDataBaseCurrentAction.Dispatcher.Invoke(() => { ImageBehavior.SetAnimatedSource(CurrentSession.imgDataBaseCurrentAction, null); });
+                CurrentSession.lblDataBaseCurrentAction.Dispatcher.Invoke(() => { CurrentSession.lblDataBaseCurrentAction.Content = ""; });
+                // The message box is shown on the UI thread with this window as owner. Invoke
+                // waits until the user closes it, so the worker finishes only after that.
+                this.Dispatcher.Invoke(() =>
+                {
+                    MessageBoxResult result = MessageBox.Show(this, "Connection Test Successful!", "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                });
+            }
+            else
+            {
+                // The cross replaces the check mark only when a mark is shown. After a first
+                // failed test with no earlier success, no cross is added. Setting thisCMB2 to null
+                // lets the next success add a mark again.
+                if (CurrentSession.thisCMB2 != null)
+                {
+                    CurrentSession.thisGrid3_0.Dispatcher.Invoke(() =>
+                    {
+                        CurrentSession.thisGrid3_0.Children.Remove(CurrentSession.thisCMB2);
+                        var errorCrossTabResource = ErrorCrossTab["ErrorCrossButton"] as Style;
+                        CurrentSession.thisCMB3 = new ErrorCrossButton();
+                        CurrentSession.thisCMB3.HorizontalAlignment = HorizontalAlignment.Left;
+                        CurrentSession.thisCMB3.VerticalAlignment = VerticalAlignment.Center;
+                        CurrentSession.thisCMB3.Style = errorCrossTabResource;
+                        CurrentSession.thisCMB3.Width = 15;
+                        CurrentSession.thisCMB3.Height = 15;
+
+                        CurrentSession.thisCMB3.IsEnabled = true;
+                        CurrentSession.thisCMB3.Name = "checkMbRes";
+                        Grid.SetRow(CurrentSession.thisCMB3, 1);
+                        Grid.SetColumn(CurrentSession.thisCMB3, 2);
+                        CurrentSession.thisGrid3_0.Children.Add(CurrentSession.thisCMB3);
+                        CurrentSession.thisCMB2 = null;
+                    });
+                }
+
+                CurrentSession.imgDataBaseCurrentAction.Dispatcher.Invoke(() => { ImageBehavior.SetAnimatedSource(CurrentSession.imgDataBaseCurrentAction, null); });
+                CurrentSession.lblDataBaseCurrentAction.Dispatcher.Invoke(() => { CurrentSession.lblDataBaseCurrentAction.Content = ""; });
+                // ConnectionLastError from the DbTools instance is the message text. The result
+                // label changes to "Failure" only after the dialog is closed.
+                this.Dispatcher.Invoke(() =>
+                {
+                    MessageBoxResult result = MessageBox.Show(this, tmpDbTools.ConnectionLastError, "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Error);
+                });
+                CurrentSession.lblConnectionTestResult.Dispatcher.Invoke(() => { CurrentSession.lblConnectionTestResult.Content = "Failure"; });
+            }
+        }
+
+        public void Connect_Click(object sender, RoutedEventArgs e)
+        {
+            CurrentSession.lblDataBaseCurrentAction.Content = "Please Wait";
+            CurrentSession.imgDataBaseCurrentAction.Width = 23;
+            CurrentSession.imgDataBaseCurrentAction.Height = 23;
+            BitmapImage loadingImage = new BitmapImage();
+            loadingImage.BeginInit();
+            loadingImage.UriSource = new Uri("pack://application:,,,/Resources/image-ring_8.gif");
+            loadingImage.EndInit();
+            ImageBehavior.SetAnimatedSource(CurrentSession.imgDataBaseCurrentAction, loadingImage);
+            CurrentSession.ConnectionWorker = new BackgroundWorker();
+            CurrentSession.ConnectionWorker.DoWork += ConnectionWorker_DoWork;
+            CurrentSession.ConnectionWorker.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// Works like ConnectionWorker_DoWork but keeps the DbTools instance in the session, so the
+        /// live connection outlives the worker. The string uses the UID/PWD keywords, and the
+        /// status marks go in row 0 instead of row 1.
+        /// </summary>
+        private void ConnectionWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            // A new DbTools replaces the session's instance on every connect, even when the
+            // attempt fails.
+            CurrentSession.thisDBTools = new DataTransfer.DbTools();
+            CurrentSession.txtServerName.Dispatcher.Invoke(() => { CurrentSession.strServerName = CurrentSession.txtServerName.Text; });
+            CurrentSession.txtUsername.Dispatcher.Invoke(() => { CurrentSession.strUsername = CurrentSession.txtUsername.Text; });
+            CurrentSession.txtPassword.Dispatcher.Invoke(() => { CurrentSession.strPassword = CurrentSession.txtPassword.Password; });
+            string strServer = CurrentSession.strServerName;
+            string strUser = CurrentSession.strUsername;
+            string strPass = CurrentSession.strPassword;
+            string strMaximumPoolSize = "600";
+            string strConnectionTimeout = "5";
+            string strConn = "SERVER=" + strServer + ";UID=" + strUser + ";PWD=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
+            strConn = "SERVER=" + strServer + ";UID=" + strUser + ";PWD=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
+            if (CurrentSession.UseWindowsAuthentication)
+            {
+                strConn = "Integrated Security=true;SERVER=" + strServer + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
+            }
+
+            CurrentSession.thisDBTools.ConnectionStr = strConn;
+            CurrentSession.thisDBTools.Connect();
+
+            if (CurrentSession.thisDBTools.IsConnected)
+            {
+                CurrentSession.thisGrid3_0.Dispatcher.Invoke(() =>
+                {
+                    // The same add-once rule applies for thisCMB0 in cell (0,2): any cross in
+                    // thisCMB1 is removed before the check mark is added.
+                    if (CurrentSession.thisCMB0 == null)
+                    {
+                        CurrentSession.thisGrid3_0.Children.Remove(CurrentSession.thisCMB1);
+                        var checkMarkTabResource = CheckMarkTab["CheckMarkButton"] as Style;
+                        CurrentSession.thisCMB0 = new CheckMarkButton();
+                        CurrentSession.thisCMB0.HorizontalAlignment = HorizontalAlignment.Left;
+                        CurrentSession.thisCMB0.VerticalAlignment = VerticalAlignment.Center;
+                        CurrentSession.thisCMB0.Style = checkMarkTabResource;
+                        CurrentSession.thisCMB0.Width = 15;
+                        CurrentSession.thisCMB0.Height = 15;
+
+                        CurrentSession.thisCMB0.IsEnabled = true;
+                        CurrentSession.thisCMB0.Name = "checkMbCon";
+                        Grid.SetRow(CurrentSession.thisCMB0, 0);
+                        Grid.SetColumn(CurrentSession.thisCMB0, 2);
+                        CurrentSession.thisGrid3_0.Children.Add(CurrentSession.thisCMB0);
+                    }
+
+                    CurrentSession.lblConnectionStatusResult.Content = "Connected";
+                });
+                CurrentSession.imgDataBaseCurrentAction.Dispatcher.Invoke(() => { ImageBehavior.SetAnimatedSource(CurrentSession.imgDataBaseCurrentAction, null); });
+                CurrentSession.lblDataBaseCurrentAction.Dispatcher.Invoke(() => { CurrentSession.lblDataBaseCurrentAction.Content = ""; });
+            }
+            else
+            {
+                // The cross is shown only when a check mark was shown before. Clearing thisCMB0
+                // allows a later success to add the mark again.
+                if (CurrentSession.thisCMB0 != null)
+                {
+                    CurrentSession.thisGrid3_0.Dispatcher.Invoke(() =>
+                    {
+                        CurrentSession.thisGrid3_0.Children.Remove(CurrentSession.thisCMB0);
+                        var errorCrossTabResource = ErrorCrossTab["ErrorCrossButton"] as Style;
+                        CurrentSession.thisCMB1 = new ErrorCrossButton();
+                        CurrentSession.thisCMB1.HorizontalAlignment = HorizontalAlignment.Left;
+                        CurrentSession.thisCMB1.VerticalAlignment = VerticalAlignment.Center;
+                        CurrentSession.thisCMB1.Style = errorCrossTabResource;
+                        CurrentSession.thisCMB1.Width = 15;
+                        CurrentSession.thisCMB1.Height = 15;
+
+                        CurrentSession.thisCMB1.IsEnabled = true;
+                        CurrentSession.thisCMB1.Name = "checkMbRes";
+                        Grid.SetRow(CurrentSession.thisCMB1, 0);
+                        Grid.SetColumn(CurrentSession.thisCMB1, 2);
+                        CurrentSession.thisGrid3_0.Children.Add(CurrentSession.thisCMB1);
+                        CurrentSession.thisCMB0 = null;
+                    });
+                }
+
+                CurrentSession.imgDataBaseCurrentAction.Dispatcher.Invoke(() => { ImageBehavior.SetAnimatedSource(CurrentSession.imgDataBaseCurrentAction, null); });
+                CurrentSession.lblDataBaseCurrentAction.Dispatcher.Invoke(() => { CurrentSession.lblDataBaseCurrentAction.Content = ""; });
+                this.Dispatcher.Invoke(() =>
+                {
+                    MessageBoxResult result = MessageBox.Show(this, CurrentSession.thisDBTools.ConnectionLastError, "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Error);
+                });
+                CurrentSession.lblConnectionStatusResult.Dispatcher.Invoke(() => { CurrentSession.lblConnectionStatusResult.Content = "Not Connected"; });
+            }
+        }
+
+        /// <summary>
+        /// Returns true for .txt at once, without opening anything. Any other path is opened
+        /// through the ACE OLE DB provider as an Excel 12.0 workbook. Failure is reported by
+        /// throwing, never by returning false.
+        /// </summary>
+        public bool IsMicrosoftAccessInstalled(string filePath)
+        {
+            string fileExtension = System.IO.Path.GetExtension(filePath);
+            string[] goodExtensions = new String[] { ".txt" };
+            foreach (string tmpExtension in goodExtensions)
+            {
+                // Extensions are compared trimmed and upper-cased, so ".TXT" and ".txt" both
+                // match. A path with no extension gives an empty string, which matches nothing
+                // here.
+                if (fileExtension.Trim().ToUpper() == tmpExtension.Trim().ToUpper())
+                {
+                    return true;
+                }
+            }
+            // HDR=No treats the first row as data. IMEX=1 with ImportedMixedTypes=Text reads
+            // columns of mixed types as text. The path is inserted into the string as given.
+            string connStr = string.Format("Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0} ; Extended Properties=\"Excel 12.0;HDR=No;IMEX=1;ImportedMixedTypes=Text;\"", filePath);
+            try
+            {
+                // Opening and closing the connection is only a probe. No data is read.
+                OleDbConnection connOledb = new OleDbConnection(connStr);
+                connOledb.Open();
+                connOledb.Close();
+                return true;
+            }
+            catch (Exception e)
+            {
+                // A message containing "not registered" gets a download hint added. Every other
+                // error is thrown again with the same message but a new exception object, so the
+                // original stack trace and exception type are lost.
+                if (e.Message.IndexOf("not registered") > -1)
+                {
+                    throw new Exception(e.Message + "\nPlease download Microsoft Access 2013 Runtime and try again.");
+                }
+                else
+                {
+                    throw new Exception(e.Message);
+                }
+
+            }
+        }
+
+        /// <summary>
+        /// Builds the file card: an icon column 55 px wide, a star-sized details column, and a 20
+        /// px column for the remove button. Drop targets are turned off and IsFileOpen is set, so
+        /// only one file can be attached at a time.
+        /// </summary>
+        private void addFile(string thisFile)
+        {
+            // Clearing the background and AllowDrop stops further drops on the grid until the file
+            // is removed.
+            CurrentSession.DragDropGrid.Background = null;
+            CurrentSession.DragDropGrid.AllowDrop = false;
+            CurrentSession.txtFilePath.Text = thisFile;
+            CurrentSession.thisFileGrid = new Grid();
+            CurrentSession.thisFileGrid.HorizontalAlignment = HorizontalAlignment.Stretch;
+            CurrentSession.thisFileGrid.VerticalAlignment = VerticalAlignment.Center;
+            var thisFileCCnf0 = new ColumnDefinition();
+            var thisFileCCnf1 = new ColumnDefinition();
+            var thisFileCCnf2 = new ColumnDefinition();
+            thisFileCCnf0.Width = new GridLength(55, GridUnitType.Pixel);
+            thisFileCCnf1.Width = new GridLength(1, GridUnitType.Star);
+            thisFileCCnf2.Width = new GridLength(20, GridUnitType.Pixel);
+            CurrentSession.thisFileGrid.ColumnDefinitions.Add(thisFileCCnf0);
+            CurrentSession.thisFileGrid.ColumnDefinitions.Add(thisFileCCnf1);
+            CurrentSession.thisFileGrid.ColumnDefinitions.Add(thisFileCCnf2);
+
+            Image thisFileImage = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/Resources/file.gif")), Width = 50, Height = 50 };
+            CurrentSession.thisFileGrid.Children.Add(thisFileImage);
+            Grid.SetRow(thisFileImage, 0);
+            Grid.SetColumn(thisFileImage, 0);
+
+            CurrentSession.thisFileDetailsGrid = new Grid();
+            CurrentSession.thisFileDetailsGrid.HorizontalAlignment = HorizontalAlignment.Left;
+            CurrentSession.thisFileDetailsGrid.VerticalAlignment = VerticalAlignment.Center;
+            var thisFileDetailsCCnf0 = new ColumnDefinition();
+            var thisFileDetailsCCnf1 = new ColumnDefinition();
+            thisFileDetailsCCnf0.Width = new GridLength(80, GridUnitType.Pixel);
+            thisFileDetailsCCnf1.Width = new GridLength(1, GridUnitType.Star);
+            CurrentSession.thisFileDetailsGrid.ColumnDefinitions.Add(thisFileDetailsCCnf0);
+            CurrentSession.thisFileDetailsGrid.ColumnDefinitions.Add(thisFileDetailsCCnf1);
+
+            var thisFileDetailsCnf0 = new RowDefinition();
+            var thisFileDetailsCnf1 = new RowDefinition();
+            // Two fixed rows 25 px high hold the name and the type, each with a label in the 80 px
+            // column and its value in the star column.
+            thisFileDetailsCnf0.Height = new GridLength(25, GridUnitType.Pixel);
+            thisFileDetailsCnf1.Height = new GridLength(25, GridUnitType.Pixel);
+            CurrentSession.thisFileDetailsGrid.RowDefinitions.Add(thisFileDetailsCnf0);
+            CurrentSession.thisFileDetailsGrid.RowDefinitions.Add(thisFileDetailsCnf1);
+            Label thisFileNameLbl = new Label() { Content = "File Name:", VerticalAlignment = VerticalAlignment.Center };
+            Grid.SetRow(thisFileNameLbl, 0);
+            Grid.SetColumn(thisFileNameLbl, 0);
+            CurrentSession.thisFileDetailsGrid.Children.Add(thisFileNameLbl);
+
+            // The name box is read-only but keeps a visible caret, so long names can be scrolled
+            // and selected. MinWidth 150 keeps it readable in a narrow window.
+            CurrentSession.txtFileNameValue = new TextBox() { Text = System.IO.Path.GetFileName(thisFile), VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Stretch, IsReadOnly = true, MinWidth = 150, IsReadOnlyCaretVisible = true, Height = 22, Margin = new Thickness(0, 0, 10, 0) };
+            CurrentSession.txtFileNameValue.MouseEnter += txtFileNameValue_MouseEnter;
+            CurrentSession.txtFileNameValue.MouseLeave += txtFileNameValue_MouseLeave;
+            // The popup shows the full file name above the file icon, not above the text box. The
+            // mouse handlers below open it on MouseEnter and close it on MouseLeave over the name
+            // box.
+            CurrentSession.thisPopUp = new System.Windows.Controls.Primitives.Popup();
+            var converter = new BrushConverter();
+            Brush popupBrush = (Brush)converter.ConvertFrom("#fcfdff");
+            // Freezing the brush makes it read-only and lets it be shared without change tracking.
+            popupBrush.Freeze();
+            CurrentSession.thisPopUp.Placement = System.Windows.Controls.Primitives.PlacementMode.Top;
+            CurrentSession.thisPopUp.PlacementTarget = thisFileImage;
+            CurrentSession.thisPopUp.IsOpen = false;
+            CurrentSession.thisTxtBlockFileName = new TextBlock { Text = System.IO.Path.GetFileName(thisFile), Background = popupBrush };
+            CurrentSession.thisPopUp.Child = CurrentSession.thisTxtBlockFileName;
+            Grid.SetRow(CurrentSession.txtFileNameValue, 0);
+            Grid.SetColumn(CurrentSession.txtFileNameValue, 1);
+            CurrentSession.thisFileDetailsGrid.Children.Add(CurrentSession.txtFileNameValue);
+
+            Label thisFileTypeLbl = new Label() { Content = "File Type:", VerticalAlignment = VerticalAlignment.Center };
+            Grid.SetRow(thisFileTypeLbl, 1);
+            Grid.SetColumn(thisFileTypeLbl, 0);
+            CurrentSession.thisFileDetailsGrid.Children.Add(thisFileTypeLbl);
+            // The type shown is the raw extension, including the dot and the original case, for
+            // example ".XLSX".
+            CurrentSession.lblFileTypeValue = new Label() { Content = System.IO.Path.GetExtension(thisFile), VerticalAlignment = VerticalAlignment.Center };
+            Grid.SetRow(CurrentSession.lblFileTypeValue, 1);
+            Grid.SetColumn(CurrentSession.lblFileTypeValue, 1);
+            CurrentSession.thisFileDetailsGrid.Children.Add(CurrentSession.lblFileTypeValue);
+            Grid.SetColumn(CurrentSession.thisFileDetailsGrid, 1);
+            CurrentSession.thisFileGrid.Children.Add(CurrentSession.thisFileDetailsGrid);
+            Style tst = CloseTabGrey["CrossButtonGrey"] as Style;
+            CrossButtonGrey crosBtn = new CrossButtonGrey();
+            crosBtn.Style = tst;
+            crosBtn.Width = 15;
+            crosBtn.Height = 15;
+            crosBtn.IsEnabled = true;
+            crosBtn.Name = "crossCntrl";
+            // The cross button calls thisC_RemoveFile, the only path shown here that can end the
+            // one-file state.
+            crosBtn.Click += thisC_RemoveFile;
+            CurrentSession.thisFileGrid.Children.Add(crosBtn);
+            Grid.SetRow(crosBtn, 0);
+            Grid.SetColumn(crosBtn, 2);
+            CurrentSession.DragDropGrid.Children.Add(CurrentSession.thisFileGrid);
+            // IsFileOpen is set last, after the card is added to DragDropGrid.
+            CurrentSession.IsFileOpen = true;
+        }
+        private void DragDropGrid_Drop(object sender, DragEventArgs e)
+        {
+            // Drops are refused while a file is attached, even when the drop holds a supported
+            // file.
+            if (CurrentSession.IsFileOpen)
+            {
+                MessageBoxResult result = MessageBox.Show(this, "A file has already been selected.\nRemove the current file selected and try again.", "File Connection Error", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                // Only the first dropped path is used. Any other paths in the drop are ignored.
+                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
+                if (files != null && files.Length != 0)
+                {
+                    string fileExtension = System.IO.Path.GetExtension(files[0]);
+                    // Accepts .txt, .xls, .xlsx and .csv in any case. This is the same set as the
+                    // filter in selectFile_Click, and only the extension is checked, not the
+                    // contents.
+                    string[] goodExtensions = new String[] { ".txt", ".xls", ".xlsx", ".csv" };
+                    bool canContinue = false;
+                    foreach (string tmpExtension in goodExtensions)
+                    {
+                        if (fileExtension.Trim().ToUpper() == tmpExtension.Trim().ToUpper())
+                        {
+                            canContinue = true;
+                        }
+                    }
+
+                    if (!canContinue)
+                    {
+                        MessageBoxResult result = MessageBox.Show(this, "The file extension (" + fileExtension + ") is not currently supported", "File Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        return;
+                    }
+
+                    addFile(files[0]);
+                }
+
+            }
+        }
+        private void txtFileNameValue_MouseLeave(object sender, MouseEventArgs e)
+        {
+            // The cast assumes thisPopUp holds a Popup, which addFile sets before it wires up
+            // these handlers.
+            System.Windows.Controls.Primitives.Popup thisPopUp = (System.Windows.Controls.Primitives.Popup)CurrentSession.thisPopUp;
+            thisPopUp.IsOpen = false;
+        }
+        private void txtFileNameValue_MouseEnter(object sender, MouseEventArgs e)
+        {
+            System.Windows.Controls.Primitives.Popup thisPopUp = (System.Windows.Controls.Primitives.Popup)CurrentSession.thisPopUp;
+            thisPopUp.IsOpen = true;
+        }
+
+        private void selectFile_Click(object sender, RoutedEventArgs e)
+        {
+            if (CurrentSession.IsFileOpen)
+            {
+                MessageBoxResult msgResult = MessageBox.Show(this, "A file has already been selected.\nRemove the current file selected and try again.", "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            OpenFileDialog openFileDlg = new OpenFileDialog();
+            // The first filter entry lists all four supported types together. The other entries
+            // select a single type.
+            openFileDlg.Filter = "Files|*.txt;*.csv;*.xls;*.xlsx|TEXT Files (*.txt)|*.txt|CSV Files (*.csv)|*.csv|XLS Files (*.xls)|*.xls|XLSX Files (*.xlsx)|*.xlsx";
+            // ShowDialog returns a nullable bool. Only true, meaning a file was confirmed,
+            // attaches the file. Cancel returns false and changes nothing.
+            Nullable<bool> result = openFileDlg.ShowDialog();
+            if (result == true)
+            {
+
+                string fileName = openFileDlg.FileName;
+                addFile(fileName);
+            }
+        }
+    }
+}

@@ -1,0 +1,573 @@
+using DataTransfer;
+using FileToMySQL.WindowForms.TextEncryptDecrypt;
+using FileToMySQL.WindowForms.UpdateApp;
+using Microsoft.Win32;
+using MySql.Data.MySqlClient;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO.MemoryMappedFiles;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+
+namespace FileToMySQL
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        void DataTransferWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+
+            try
+            {
+                IsExecuting = true;
+                // With the recreate option the table is dropped first. Otherwise an existing table
+                // stops the run before the file is read.
+                if (GetOptionForRecreateTableIfExistsFromExecutingSession)
+                {
+                    ExecutingSession.thisDBTools.RunQuery(" Use " + ExecutingSession.DBName + ";" +
+                      "\r\n          Drop Table if EXISTS " +
+                      QuoteIdentifier(GetOptionForSchemaTableNameFromExecutingSession) +
+                      "\r\n          ", 4000);
+                }
+                else
+                {
+                    ExecutingSession.thisDBTools.RunQuery(
+                      " Use " + ExecutingSession.DBName + ";" +
+                      "\r\n          SELECT * FROM INFORMATION_SCHEMA.TABLES WHERE `TABLE_SCHEMA` = '" +
+                      MySqlHelper.EscapeString(ExecutingSession.DBName ?? "") +
+                      "' AND  `TABLE_NAME` = '" +
+                      MySqlHelper.EscapeString(GetOptionForSchemaTableNameFromExecutingSession ?? "") +
+                      "'\r\n          ", 4000);
+
+                    // m_objResultSet holds the result of the INFORMATION_SCHEMA query just run.
+                    // Any row means the table already exists.
+                    if (ExecutingSession.thisDBTools.m_objResultSet.Tables[0].Rows.Count > 0)
+                    {
+                        throw new Exception("The table " +
+                          GetOptionForSchemaTableNameFromExecutingSession +
+                          " already exists and cannot be created without dropping it. Please drop table or choose option to recreate if it already exists");
+                    }
+                }
+
+                // Item1 holds the column names and Item2 the data rows. Every row is expected to
+                // supply one value per column.
+                Tuple<string[], List<string[]>> rawData = DataTransferWorker_GetFileData();
+                string[] columns = rawData.Item1;
+                List<string[]> rows = rawData.Item2;
+
+
+
+                Random rand = new Random();
+                int rand_num = rand.Next(1, 10000);
+                // A random suffix from 1 to 9999 makes it less likely that the key column clashes
+                // with a column name from the file.
+                string createTableStr = @"
+        `recordId_session_" + rand_num + "` int primary key not null auto_increment,";
+                string
+                insertStr = " Use " + ExecutingSession.DBName + ";" + @"
+        insert into " + EscapeFormat(QuoteIdentifier(GetOptionForSchemaTableNameFromExecutingSession)) + "(";
+
+                string selectStr = "Use " + ExecutingSession.DBName + ";";
+                selectStr += "\nselect ";
+
+                string
+                valuesStr = "";
+                int ii = 0;
+                foreach (string col in columns)
+                {
+                    string quotedCol = QuoteIdentifier(col);
+                    // Every file column is created as varchar of the configured width, whatever
+                    // its content.
+                    createTableStr += @"
+          " + quotedCol + " varchar(" +
+                    GetOptionForTableColumnWidthFromExecutingSession
+                      + "),"; insertStr += @"
+          " + EscapeFormat(quotedCol) + ","; valuesStr += @"
+          '{" + ii + "}',"; ++ii; selectStr += "\n" + quotedCol + ",";
+                }
+
+                // Each list is built with a trailing comma after every item, and the last one is
+                // trimmed here.
+                insertStr = insertStr.TrimEnd(',');
+                valuesStr = valuesStr.TrimEnd(',');
+                insertStr += ") VALUES (" + valuesStr + ")";
+
+                selectStr = selectStr.TrimEnd(',');
+                selectStr += "\nfrom " + QuoteIdentifier(GetOptionForSchemaTableNameFromExecutingSession) +
+                    " ";
+
+
+                // The trailing comma is removed before the closing parenthesis, leaving the
+                // auto-increment key as the first column.
+                createTableStr = createTableStr.TrimEnd(',');
+                createTableStr = createTableStr + @"
+        )";
+                ExecutingSession.thisDBTools.RunQuery(" Use " + ExecutingSession.DBName + ";" + @"
+        Create Table " + QuoteIdentifier(GetOptionForSchemaTableNameFromExecutingSession) + "(" + @"
+        " + createTableStr, 4000);
+
+
+                List<string[]>[] threadData = null;
+                int m_nThreadCnt = GetOptionForMaxSimultaneousConnectionsFromExecutingSession;
+                int resultNo = 0;
+                int m_nThreadCntAux = 0;
+                // The counter is set to the full thread count before any thread starts. Each
+                // thread decrements it when it finishes, and the one that brings it to zero
+                // releases the wait below.
+                ExecutingSession.m_NoOfThreadsNotYetCompleted = m_nThreadCnt;
+                ExecutingSession.m_NoOfRecordsAdded = 0;
+                ExecutingSession.m_NoTotalRecordsToBeAdded = rows.Count;
+                m_nThreadCntAux = m_nThreadCnt;
+                // Rows are split evenly across threads, and the remainder goes to the first
+                // threads. Example: 10 rows and 3 threads give resultNo 3 and numberMod 1, so the
+                // threads get 4, 3 and 3 rows.
+                resultNo = (int)Math.Floor((float)rows.Count / (float)m_nThreadCntAux);
+                int numberMod = (int)((float)rows.Count % (float)m_nThreadCntAux);
+                threadData = DealRecords(rows.ToArray(), resultNo, numberMod,
+                  m_nThreadCntAux);
+
+                // UI elements belong to the dispatcher thread, so every change from this worker
+                // goes through Invoke.
+                ExecutingSession.thisProgBar.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      ExecutingSession.thisProgBar.Maximum = rows.Count;
+                      ExecutingSession.thisProgBar.IsIndeterminate = false;
+                  }));
+
+                ExecutingSession.lblDataTransferStatus.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      ExecutingSession.lblDataTransferStatus.Content = "Transferring: 0 - " + ExecutingSession.m_NoTotalRecordsToBeAdded;
+                  }));
+
+
+
+                // The progress updater runs on its own worker and polls the shared counters while
+                // the insert threads run.
+                ExecutingSession.ProgressBarUpdaterWorker = new BackgroundWorker();
+                ExecutingSession.ProgressBarUpdaterWorker.DoWork += ProgressBarUpdaterWorker_DoWork;
+                ExecutingSession.ProgressBarUpdaterWorker.RunWorkerAsync();
+
+                for (int i = 0; i < m_nThreadCntAux; i++)
+                {
+                    Thread t = new Thread(new ParameterizedThreadStart(Thread_Process));
+                    if (i <= threadData.Length - 1)
+                    {
+                        object[] data = new object[] {
+                  threadData[i],
+                  ExecutingSession.thisDBTools.ConnectionStr,
+                  insertStr};
+                        t.Start(data);
+                    }
+                    else
+                    {
+                        t.Start();
+                    }
+                }
+                // Blocks this background thread, not the UI, until all insert threads have
+                // finished or stopped on abort.
+                ExecutingSession.eventHandler.WaitOne(); // Will block until the last thread sets it.
+
+                ExecutingSession.thisProgBar.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      // Setting IsIndeterminate back to true is also what ends the
+                      // ProgressBarUpdaterWorker loop.
+                      ExecutingSession.thisProgBar.IsIndeterminate = true;
+                      ExecutingSession.thisProgBar.Visibility = Visibility.Hidden;
+                  }));
+
+                ExecutingSession.lblDataTransferStatus.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      ExecutingSession.lblDataTransferStatus.Visibility = Visibility.Hidden;
+                  }));
+
+
+                ExecutingSession.thisGrid7_2.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      // The stop button is replaced by a fresh play button wired to
+                      // thisPlayBtn_Click, which allows a new run.
+                      ExecutingSession.thisGrid7_2.Children.Remove(ExecutingSession.thisStopBtn);
+                      Style PlayERButtonStyle = PlayTab[
+                          "PlayButton"] as Style;
+                      ExecutingSession.thisPlayBtn = new FileToMySQL.PlayButton();
+                      ExecutingSession.thisPlayBtn.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+                      ExecutingSession.thisPlayBtn.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                      ExecutingSession.thisPlayBtn.Style = PlayERButtonStyle;
+                      ExecutingSession.thisPlayBtn.Width = 45;
+                      ExecutingSession.thisPlayBtn.Height = 45;
+                      ExecutingSession.thisPlayBtn.IsEnabled = true;
+                      ExecutingSession.thisPlayBtn.Click += new System.Windows.RoutedEventHandler(thisPlayBtn_Click);
+                      Grid.SetRow(ExecutingSession.thisPlayBtn, 0);
+                      Grid.SetColumn(ExecutingSession.thisPlayBtn, 1);
+                      ExecutingSession.thisGrid7_2.Children.Add(ExecutingSession.thisPlayBtn);
+                  }));
+
+                // The abort flag decides how the result is shown. When aborted, the generated
+                // SELECT is discarded and both steps are marked as not done.
+                if (!ExecutingSession.m_abort)
+                {
+                    ExecutingSession.lblDataTransferResult.Dispatcher.Invoke(DispatcherPriority.Normal,
+                      new Action(() =>
+                      {
+                          ExecutingSession.lblDataTransferResult.Content =
+                          "Data Transferred";
+                      }));
+
+                    ExecutingSession.lblQueryStatusResult.Dispatcher.Invoke(DispatcherPriority.Normal,
+                      new Action(() =>
+                      {
+                          ExecutingSession.lblQueryStatusResult.Content =
+                          "Generated";
+                      }));
+
+                    ExecutingSession.txtQueryResult.Dispatcher.Invoke(DispatcherPriority.Normal,
+                      new Action(() =>
+                      {
+                          ExecutingSession.txtQueryResult.Text =
+                          selectStr;
+                      }));
+
+                    // The success marker is created only if it is not already shown. It replaces
+                    // the error cross in the same grid cell.
+                    if (ExecutingSession.thisCMB15 == null)
+                    {
+                        ExecutingSession.thisGrid11_0.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            new Action(() =>
+                            {
+                                ExecutingSession.thisGrid11_0.Children.Remove(ExecutingSession.thisCMB14);
+                                Style CheckMarkERButtonStyle = CheckMarkTab[
+                                 "CheckMarkButton"] as Style;
+                                ExecutingSession.thisCMB15 = new FileToMySQL.CheckMarkButton();
+                                ExecutingSession.thisCMB15.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB15.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB15.Style = CheckMarkERButtonStyle;
+                                ExecutingSession.thisCMB15.Width = 15;
+                                ExecutingSession.thisCMB15.Height = 15;
+                                ExecutingSession.thisCMB15.IsEnabled = true;
+                                ExecutingSession.thisCMB15.Name = "checkMbCon";
+                                Grid.SetRow(ExecutingSession.thisCMB15, 0);
+                                Grid.SetColumn(ExecutingSession.thisCMB15, 2);
+                                ExecutingSession.thisGrid11_0.Children.Add(ExecutingSession.thisCMB15);
+                                // Clearing the error-cross field records which marker is current,
+                                // so a later run swaps markers instead of adding duplicates.
+                                ExecutingSession.thisCMB14 = null;
+                            }));
+                    }
+                    if (ExecutingSession.thisCMB13 == null)
+                    {
+                        ExecutingSession.thisGrid8_0.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            new Action(() =>
+                            {
+                                ExecutingSession.thisGrid8_0.Children.Remove(ExecutingSession.thisCMB12);
+                                Style CheckMarkERButtonStyle = CheckMarkTab[
+                                 "CheckMarkButton"] as Style;
+                                ExecutingSession.thisCMB13 = new FileToMySQL.CheckMarkButton();
+                                ExecutingSession.thisCMB13.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB13.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB13.Style = CheckMarkERButtonStyle;
+                                ExecutingSession.thisCMB13.Width = 15;
+                                ExecutingSession.thisCMB13.Height = 15;
+                                ExecutingSession.thisCMB13.IsEnabled = true;
+                                ExecutingSession.thisCMB13.Name = "checkMbCon";
+                                Grid.SetRow(ExecutingSession.thisCMB13, 1);
+                                Grid.SetColumn(ExecutingSession.thisCMB13, 2);
+                                ExecutingSession.thisGrid8_0.Children.Add(ExecutingSession.thisCMB13);
+                                ExecutingSession.thisCMB12 = null;
+                            }));
+
+                    }
+                }
+                else
+                {                    
+                    ExecutingSession.txtQueryResult.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            new Action(() =>
+                            {
+                                ExecutingSession.txtQueryResult.Text = ""; 
+                            }));
+
+                    ExecutingSession.lblQueryStatusResult.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            new Action(() =>
+                            {
+                                ExecutingSession.lblQueryStatusResult.Content =
+                                "Not Generated";
+                            }));
+
+                    // The error cross is created only if it is not already shown. It replaces the
+                    // success marker in the same grid cell.
+                    if (ExecutingSession.thisCMB14 == null)
+                    {
+                        ExecutingSession.thisGrid11_0.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            new Action(() =>
+                            {
+                                ExecutingSession.thisGrid11_0.Children.Remove(ExecutingSession.thisCMB15);
+                                Style ErrorCrossERButtonStyle = ErrorCrossTab[
+                                 "ErrorCrossButton"] as Style;
+                                ExecutingSession.thisCMB14 = new FileToMySQL.ErrorCrossButton();
+                                ExecutingSession.thisCMB14.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB14.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB14.Style = ErrorCrossERButtonStyle;
+                                ExecutingSession.thisCMB14.Width = 15;
+                                ExecutingSession.thisCMB14.Height = 15;
+                                ExecutingSession.thisCMB14.IsEnabled = true;
+                                ExecutingSession.thisCMB14.Name = "checkMbRes";
+                                Grid.SetRow(ExecutingSession.thisCMB14, 0);
+                                Grid.SetColumn(ExecutingSession.thisCMB14, 2);
+                                ExecutingSession.thisGrid11_0.Children.Add(ExecutingSession.thisCMB14);
+                                // Clearing the success-marker field records that the error cross
+                                // is now the one shown.
+                                ExecutingSession.thisCMB15 = null;
+                            }));
+                    }
+
+                    ExecutingSession.lblDataTransferResult.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            new Action(() =>
+                            {
+                                ExecutingSession.lblDataTransferResult.Content =
+                                "Not Transferred";
+                            }));
+
+                    if (ExecutingSession.thisCMB12 == null)
+                    {
+                        ExecutingSession.thisGrid8_0.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            new Action(() =>
+                            {
+                                ExecutingSession.thisGrid8_0.Children.Remove(ExecutingSession.thisCMB13);
+                                Style ErrorCrossERButtonStyle = ErrorCrossTab[
+                                 "ErrorCrossButton"] as Style;
+                                ExecutingSession.thisCMB12 = new FileToMySQL.ErrorCrossButton();
+                                ExecutingSession.thisCMB12.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB12.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB12.Style = ErrorCrossERButtonStyle;
+                                ExecutingSession.thisCMB12.Width = 15;
+                                ExecutingSession.thisCMB12.Height = 15;
+                                ExecutingSession.thisCMB12.IsEnabled = true;
+                                ExecutingSession.thisCMB12.Name = "checkMbRes";
+                                Grid.SetRow(ExecutingSession.thisCMB12, 1);
+                                Grid.SetColumn(ExecutingSession.thisCMB12, 2);
+                                ExecutingSession.thisGrid8_0.Children.Add(ExecutingSession.thisCMB12);
+                                ExecutingSession.thisCMB13 = null;
+                            }));
+
+                    }
+
+
+                }
+                // The abort flag is reset after each run, successful or failed, so the next run
+                // starts with inserts enabled.
+                ExecutingSession.m_abort = false;
+            }
+            catch (Exception ex)
+            {
+                this.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      MessageBoxResult result = System.Windows.MessageBox.Show(this, ex.Message,
+                     "SQL Error", MessageBoxButton.OK,
+                    MessageBoxImage.Error);
+
+                  }));
+
+                // After an error the flag is cleared as well, so a failed run does not leave the
+                // next one aborted.
+                ExecutingSession.m_abort = false;
+
+            }
+            finally
+            {
+                // IsExecuting is cleared in finally, so it is reset even when creation or transfer
+                // throws.
+                IsExecuting = false;
+            }
+        }
+
+        void ProgressBarUpdaterWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            bool IsIntermediate = true;
+            do
+            {
+                // On abort the updater shows "Aborting.." and exits at once instead of polling the
+                // counter again.
+                if (ExecutingSession.m_abort)
+                {
+                    ExecutingSession.lblDataTransferStatus.Dispatcher.Invoke(DispatcherPriority.Normal,
+                          new Action(() =>
+                          {
+                              ExecutingSession.lblDataTransferStatus.Content = "Aborting..";
+                          }));
+                    ExecutingSession.thisProgBar.Dispatcher.Invoke(
+                       DispatcherPriority.Normal,
+                       new Action(() =>
+                       {
+                           ExecutingSession.thisProgBar.IsIndeterminate = true;
+                       }));
+                    break;
+                }
+                ExecutingSession.lblDataTransferStatus.Dispatcher.Invoke(DispatcherPriority.Normal,
+                          new Action(() =>
+                          {
+                              ExecutingSession.lblDataTransferStatus.Content = "Transferring: " + ExecutingSession.m_NoOfRecordsAdded + " - " + ExecutingSession.m_NoTotalRecordsToBeAdded;
+                          }));
+
+                ExecutingSession.thisProgBar.Dispatcher.Invoke(
+                   DispatcherPriority.Normal,
+                   new Action(() =>
+                   {
+                       // The flag is read on the UI thread together with the value update. The
+                       // loop runs until the bar turns indeterminate, which happens after all
+                       // threads finish or on abort.
+                       IsIntermediate = ExecutingSession.thisProgBar.IsIndeterminate;
+                       ExecutingSession.thisProgBar.Value = ExecutingSession.m_NoOfRecordsAdded;
+                   }));
+            } while (!IsIntermediate);
+        }
+
+        /// <summary>
+        /// Splits the rows into m_nThreadCntAux consecutive lists, the k-th holding nPerThread rows
+        /// plus one if k &lt; nMod.
+        /// </summary>
+        public List<string[]>[] DealRecords(string[][] preProcessedResultSet, int nPerThread, int nMod, int m_nThreadCntAux)
+        {
+            List<string[]>[] data = null;
+            List<int> ModdedList = new List<int>();
+            for (int i = 0; i < m_nThreadCntAux; ++i)
+            {
+                // The first nMod slots take one extra row, so the slices together cover every row
+                // exactly once, in file order.
+                ModdedList.Add(i < nMod ? 1 : 0);
+            }
+            int resultLength = 0;
+            int resultNo = 0;
+            try
+            {
+                resultLength = preProcessedResultSet.Length;
+                data = new List<string[]>[m_nThreadCntAux];
+                for (int k = 0; k < m_nThreadCntAux; k++)
+                {
+                    List<string[]> td = new List<string[]>();
+
+                    // resultNo keeps running across slices, so each slice starts where the
+                    // previous one ended.
+                    for (int i = 0; i < nPerThread + ModdedList[k]; ++i)
+                    {
+                        td.Add(preProcessedResultSet[resultNo++]);
+                    }
+                    data[k] = td;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return data;
+        }
+
+        /// <summary>
+        /// Each thread opens its own connection from the shared connection string and inserts its
+        /// slice row by row. An empty or null slice opens no connection.
+        /// </summary>
+        private void Thread_Process(object obj)
+        {
+            object[] data = (object[])obj;
+            List<string[]> recordsForThread = (List<string[]>)data[0];
+            string connectionStr = (string)data[1];
+            string sInsertStr = (string)data[2];
+            DbTools dbObjForThread = null;
+            try
+            {
+                if (recordsForThread != null)
+                {
+                    if (recordsForThread.Count > 0)
+                    {
+
+                        dbObjForThread = new DbTools();
+                        dbObjForThread.ConnectionStr = connectionStr;
+                        dbObjForThread.Connect();
+                        foreach (string[] values in recordsForThread)
+                        {
+                            try
+                            {
+                                // Abort is checked before each row, so rows already inserted stay
+                                // in the table.
+                                if (ExecutingSession.m_abort) break;
+                                LogToDatabase(dbObjForThread, sInsertStr, values);
+                                // LogToDatabase catches its own errors, so this counts each row
+                                // handed to it.
+                                Interlocked.Increment(ref ExecutingSession.m_NoOfRecordsAdded);
+                            }
+                            catch
+                            {
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            finally
+            {
+                // Decrement runs in finally, so a thread counts as finished even when its inserts
+                // fail. The thread that reaches zero signals the worker.
+                if (Interlocked.Decrement(ref ExecutingSession.m_NoOfThreadsNotYetCompleted) == 0)
+                {
+                    ExecutingSession.eventHandler.Set();
+                }
+                if (dbObjForThread != null)
+                {
+                    // The connection is closed after the completion signal, so the worker may
+                    // continue while connections are still closing.
+                    if (dbObjForThread.IsConnected) dbObjForThread.CloseConnection();
+                }
+            }
+        }
+
+        public void LogToDatabase(DbTools objDb, string sInsertStr, string[] values)
+        {
+            string sQuery = "";
+            try
+            {
+                string[] escapedValues = new string[values.Length];
+                for (int i = 0; i < values.Length; i++)
+                {
+                    // Escaping keeps quotes and backslashes in file data from ending the quoted
+                    // literal in the insert statement.
+                    escapedValues[i] = values[i] == null ? null : MySqlHelper.EscapeString(values[i]);
+                }
+                // Each value replaces a '{n}' slot inside single quotes, so it is escaped first. A
+                // null element formats as an empty string and is stored as ''. A row with fewer
+                // values than columns makes Format throw, and that row is skipped by the catch
+                // below. Extra values beyond the column count are ignored.
+                sQuery = string.Format(sInsertStr, escapedValues);
+                objDb.ExecuteSQL(sQuery, 4000, null);
+            }
+            catch
+            {
+            }
+        }
+
+        private static string QuoteIdentifier(string name)
+        {
+            // Backticks inside a name are doubled so the name stays one MySQL identifier. A null
+            // name becomes ``.
+            return "`" + (name ?? "").Replace("`", "``") + "`";
+        }
+
+        private static string EscapeFormat(string text)
+        {
+            // Braces are doubled so that table or column names containing { or } are not read as
+            // placeholders when string.Format fills the row values into insertStr.
+            return text.Replace("{", "{{").Replace("}", "}}");
+        }
+    }
+}
