@@ -20,11 +20,6 @@ namespace FileToMySQL
     /// </summary>
     public partial class MainWindow : Window
     {
-        public ResourceDictionary CloseTabGrey = new ResourceDictionary();
-        public ResourceDictionary CheckMarkTab = new ResourceDictionary();
-        public ResourceDictionary ErrorCrossTab = new ResourceDictionary();
-        public TransferSession CurrentSession;
-
         private void thisCheck_Unchecked(object sender, RoutedEventArgs e)
         {
             CurrentSession.UseWindowsAuthentication = false;
@@ -531,5 +526,17 @@ namespace FileToMySQL
                 addFile(fileName);
             }
         }
+    
+
+        private void thisC_RemoveFile(object sender, RoutedEventArgs e) { }
+        private void TestFileConnection_Click(object sender, RoutedEventArgs e) { }
+        private void FileConnect_Click(object sender, RoutedEventArgs e) { }
+        private void MutuallyExclusiveHeaderOption_Click(object sender, RoutedEventArgs e) { }
+        private void btnPreviewColumn_Click(object sender, RoutedEventArgs e) { }
+        private void PreFileBtn_Click(object sender, RoutedEventArgs e) { }
+        private void CmbDataBasesAvail_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) { }
+        private void CmbDataBasesAvail_PreviewKeyDown(object sender, KeyEventArgs e) { }
+        private void CmbDataBasesAvail_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) { }
+        private void thisPlayBtn_Click(object sender, RoutedEventArgs e) { }
     }
 }

@@ -1,6 +1,4 @@
 using DataTransfer;
-using FileToMySQL.WindowForms.TextEncryptDecrypt;
-using FileToMySQL.WindowForms.UpdateApp;
 using Microsoft.Win32;
 using MySql.Data.MySqlClient;
 using System;
@@ -561,6 +559,15 @@ namespace FileToMySQL
             // Backticks inside a name are doubled so the name stays one MySQL identifier. A null
             // name becomes ``.
             return "`" + (name ?? "").Replace("`", "``") + "`";
+        }
+
+        /// <summary>
+        /// Trims the white space around a cell's text. Quotes are left alone: LogToDatabase
+        /// escapes every value itself.
+        /// </summary>
+        public string FormatSQLString(string value)
+        {
+            return value.Trim();
         }
 
         private static string EscapeFormat(string text)

@@ -68,6 +68,8 @@ namespace FileToMySQL
 
             grid_main = new Grid();
             TabSession = new TabControl();
+            // AddSession inserts every session tab before this last item, which is never shown.
+            TabSession.Items.Add(new TabItem { Visibility = Visibility.Collapsed });
             grid_main.Children.Add(TabSession);
 
             Work_Space.Children.Add(Menu_Main);
@@ -257,6 +259,19 @@ namespace FileToMySQL
                 return returnValue;
             }
         }
+        public static RoutedCommand Command1 = new RoutedCommand();
+        public static RoutedCommand Command2 = new RoutedCommand();
+
+        private void handle_close_app_from_command(object sender, ExecutedRoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void handle_new_session_from_command(object sender, ExecutedRoutedEventArgs e)
+        {
+            new_session_event_click(sender, e);
+        }
+
         public ResourceDictionary CloseTab = new ResourceDictionary();
         public ResourceDictionary CloseTabGrey = new ResourceDictionary();
         public ResourceDictionary SaveTab = new ResourceDictionary();

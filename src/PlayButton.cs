@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace FileToMySQL
+{
+    public class PlayButton : Button
+    {
+    }
+}
