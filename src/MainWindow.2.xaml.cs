@@ -526,7 +526,6 @@ namespace FileToMySQL
                 addFile(fileName);
             }
         }
-    
 
         private void thisC_RemoveFile(object sender, RoutedEventArgs e) { }
         private void TestFileConnection_Click(object sender, RoutedEventArgs e) { }

@@ -919,5 +919,53 @@ namespace FileToMySQL
                 
             }
         }
+
+        /// <summary>
+        /// The entry of the selected tab, or null while no session tab is selected.
+        /// </summary>
+        private TabItemSession SelectedTabItemSession()
+        {
+            return theseTabs.Find(delegate (TabItemSession t) { return t.Tab == TabSession.SelectedItem; });
+        }
+
+        // The selected tab's session becomes CurrentSession. SelectionChanged also bubbles up from
+        // the combo box inside a tab, and those events are left alone.
+        private void TabSession_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            TabItemSession selected = SelectedTabItemSession();
+            if (e.OriginalSource == TabSession && selected != null)
+            {
+                CurrentSession = selected.TransferSession;
+            }
+        }
+
+        // Close Session: as the selected tab's cross button
+        private void menu_close_session_Click(object sender, RoutedEventArgs e)
+        {
+            TabItemSession selected = SelectedTabItemSession();
+            if (selected != null)
+            {
+                thisC_Click(((Grid)selected.Tab.Header).Children.OfType<CrossButton>().First(), e);
+            }
+        }
+
+        // Save: as the selected tab's save button
+        private void menu_save_Click(object sender, RoutedEventArgs e)
+        {
+            TabItemSession selected = SelectedTabItemSession();
+            if (selected != null)
+            {
+                thisC2_Click(((Grid)selected.Tab.Header).Children.OfType<SaveButton>().First(), e);
+            }
+        }
+
+        // Save As
+        private void menu_saveas_Click(object sender, RoutedEventArgs e)
+        {
+            if (SelectedTabItemSession() != null)
+            {
+                executeSaveAs();
+            }
+        }
     }
 }

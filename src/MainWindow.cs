@@ -244,8 +244,8 @@ namespace FileToMySQL
                 // Username and password are stored as ciphertext in the saved settings and
                 // decrypted before display. A stored value that does not decrypt fails here, and
                 // the rest of the tab is never built.
-                thisSession.txtUsername.Text = DataTransfer.StringCipher.Decrypt(thisND2.Attributes.GetNamedItem("Username", thisND2.OwnerDocument.BaseURI).Value, "ENCRYPTION_KEY_PLACEHOLDER");
-                thisSession.txtPassword.Password = DataTransfer.StringCipher.Decrypt(thisND2.Attributes.GetNamedItem("Password", thisND2.OwnerDocument.BaseURI).Value, "ENCRYPTION_KEY_PLACEHOLDER");
+                thisSession.txtUsername.Text = DataTransfer.StringCipher.Decrypt(thisND2.Attributes.GetNamedItem("Username", thisND2.OwnerDocument.BaseURI).Value, "SESSION_CIPHER_PASSPHRASE");
+                thisSession.txtPassword.Password = DataTransfer.StringCipher.Decrypt(thisND2.Attributes.GetNamedItem("Password", thisND2.OwnerDocument.BaseURI).Value, "SESSION_CIPHER_PASSPHRASE");
             }
 
 

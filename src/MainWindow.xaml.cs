@@ -3,6 +3,8 @@ using Microsoft.Win32;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Timers;
@@ -66,10 +68,21 @@ namespace FileToMySQL
             Menu_Main.Items.Add(fileMenu);
             Menu_Main.Items.Add(helpMenu);
 
+            menu_new_session.Click += new_session_event_click;
+            menu_open_session.Click += handle_open_session_click;
+            menu_close_session.Click += menu_close_session_Click;
+            menu_save.Click += menu_save_Click;
+            menu_saveas.Click += menu_saveas_Click;
+            menu_exit.Click += (sender, e) => Close();
+            // The address of the update XML is the UpdateXmlUrl setting in FileToMySQL.exe.config.
+            about_option1.Click += (sender, e) => AutoUpdater.Start(ConfigurationManager.AppSettings["UpdateXmlUrl"]);
+            about_option2.Click += (sender, e) => MessageBox.Show(this, "FileToMySQL\nVersion " + Assembly.GetExecutingAssembly().GetName().Version, "About FileToMySQL", MessageBoxButton.OK, MessageBoxImage.Information);
+
             grid_main = new Grid();
             TabSession = new TabControl();
             // AddSession inserts every session tab before this last item, which is never shown.
             TabSession.Items.Add(new TabItem { Visibility = Visibility.Collapsed });
+            TabSession.SelectionChanged += TabSession_SelectionChanged;
             grid_main.Children.Add(TabSession);
 
             Work_Space.Children.Add(Menu_Main);
