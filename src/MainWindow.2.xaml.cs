@@ -1,3 +1,4 @@
+using Microsoft.VisualBasic.FileIO;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -8,6 +9,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -318,9 +320,7 @@ namespace FileToMySQL
                     return true;
                 }
             }
-            // HDR=No treats the first row as data. IMEX=1 with ImportedMixedTypes=Text reads
-            // columns of mixed types as text. The path is inserted into the string as given.
-            string connStr = string.Format("Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0} ; Extended Properties=\"Excel 12.0;HDR=No;IMEX=1;ImportedMixedTypes=Text;\"", filePath);
+            string connStr = ExcelConnectionString(filePath);
             try
             {
                 // Opening and closing the connection is only a probe. No data is read.
@@ -344,6 +344,13 @@ namespace FileToMySQL
                 }
 
             }
+        }
+
+        private static string ExcelConnectionString(string filePath)
+        {
+            // HDR=No treats the first row as data. IMEX=1 with ImportedMixedTypes=Text reads
+            // columns of mixed types as text. The path is inserted into the string as given.
+            return string.Format("Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0} ; Extended Properties=\"Excel 12.0;HDR=No;IMEX=1;ImportedMixedTypes=Text;\"", filePath);
         }
 
         /// <summary>
@@ -527,12 +534,202 @@ namespace FileToMySQL
             }
         }
 
-        private void thisC_RemoveFile(object sender, RoutedEventArgs e) { }
-        private void TestFileConnection_Click(object sender, RoutedEventArgs e) { }
-        private void FileConnect_Click(object sender, RoutedEventArgs e) { }
-        private void MutuallyExclusiveHeaderOption_Click(object sender, RoutedEventArgs e) { }
-        private void btnPreviewColumn_Click(object sender, RoutedEventArgs e) { }
-        private void PreFileBtn_Click(object sender, RoutedEventArgs e) { }
+        /// <summary>
+        /// Undoes addFile: the card goes, and the drop area takes a file again by drop or dialog.
+        /// </summary>
+        private void thisC_RemoveFile(object sender, RoutedEventArgs e)
+        {
+            CurrentSession.DragDropGrid.Children.Remove(CurrentSession.thisFileGrid);
+            ImageBrush brush = new ImageBrush(new BitmapImage(new Uri("pack://application:,,,/Resources/dragdrop.gif")));
+            brush.Stretch = Stretch.Fill;
+            CurrentSession.DragDropGrid.Background = brush;
+            CurrentSession.DragDropGrid.AllowDrop = true;
+            CurrentSession.txtFilePath.Text = "";
+            CurrentSession.IsFileOpen = false;
+        }
+
+        /// <summary>
+        /// A .txt or .csv file must open for reading; any other file goes through
+        /// IsMicrosoftAccessInstalled, which throws on failure. The marks swap in row 1 as the
+        /// database connection test swaps them.
+        /// </summary>
+        public void TestFileConnection_Click(object sender, RoutedEventArgs e)
+        {
+            string filePath = CurrentSession.txtFilePath.Text;
+            try
+            {
+                string fileExtension = System.IO.Path.GetExtension(filePath).Trim().ToUpper();
+                if (fileExtension == ".TXT" || fileExtension == ".CSV")
+                {
+                    System.IO.File.OpenRead(filePath).Close();
+                }
+                else
+                {
+                    IsMicrosoftAccessInstalled(filePath);
+                }
+            }
+            catch (Exception ex)
+            {
+                ShowStatusMark(CurrentSession.thisGrid6_0, 1, false, ref CurrentSession.thisCMB09, ref CurrentSession.thisCMB08);
+                MessageBox.Show(this, ex.Message, "File Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Error);
+                CurrentSession.lblFileConnectionTestResult.Content = "Failure";
+                return;
+            }
+
+            ShowStatusMark(CurrentSession.thisGrid6_0, 1, true, ref CurrentSession.thisCMB09, ref CurrentSession.thisCMB08);
+            CurrentSession.lblFileConnectionTestResult.Content = "Success";
+            MessageBox.Show(this, "File Connection Test Successful!", "File Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+        }
+
+        /// <summary>
+        /// Opens the connection that DataTransferWorker_GetFileData reads: a TextFieldParser for a
+        /// .txt or .csv file, an open OleDbConnection for an .xls or .xlsx workbook. The marks swap
+        /// in row 0 as the database Connect swaps them.
+        /// </summary>
+        public void FileConnect_Click(object sender, RoutedEventArgs e)
+        {
+            string filePath = CurrentSession.txtFilePath.Text;
+            try
+            {
+                string fileExtension = System.IO.Path.GetExtension(filePath).Trim().ToUpper();
+                if (fileExtension == ".TXT")
+                {
+                    CurrentSession.FileConnectionTxt = new TextFieldParser(filePath);
+                    CurrentSession.FileType = TransferSession.FileConnectionType.Text;
+                }
+                else if (fileExtension == ".CSV")
+                {
+                    CurrentSession.FileConnectionCsv = new TextFieldParser(filePath);
+                    CurrentSession.FileType = TransferSession.FileConnectionType.Csv;
+                }
+                else if (fileExtension == ".XLS" || fileExtension == ".XLSX")
+                {
+                    CurrentSession.FileConnectionExcel = new OleDbConnection(ExcelConnectionString(filePath));
+                    CurrentSession.FileConnectionExcel.Open();
+                    CurrentSession.FileType = TransferSession.FileConnectionType.Excel;
+                }
+                else
+                {
+                    throw new Exception("The file extension (" + System.IO.Path.GetExtension(filePath) + ") is not currently supported");
+                }
+                CurrentSession.strFileName = filePath;
+            }
+            catch (Exception ex)
+            {
+                ShowStatusMark(CurrentSession.thisGrid6_0, 0, false, ref CurrentSession.thisCMB07, ref CurrentSession.thisCMB06);
+                MessageBox.Show(this, ex.Message, "File Connection Result", MessageBoxButton.OK, MessageBoxImage.Error);
+                CurrentSession.lblFileConnectionResult.Content = "Not Connected";
+                return;
+            }
+
+            ShowStatusMark(CurrentSession.thisGrid6_0, 0, true, ref CurrentSession.thisCMB07, ref CurrentSession.thisCMB06);
+            CurrentSession.lblFileConnectionResult.Content = "Connected";
+        }
+
+        /// <summary>
+        /// Shows the check mark or the error cross in column 2 of a status grid's row in place of
+        /// the other. As in the connection workers, a null check means the cross is shown, and
+        /// nothing changes when the wanted mark is shown already.
+        /// </summary>
+        private void ShowStatusMark(Grid grid, int row, bool success, ref CheckMarkButton check, ref ErrorCrossButton cross)
+        {
+            if (success == (check != null))
+            {
+                return;
+            }
+
+            Button mark;
+            if (success)
+            {
+                grid.Children.Remove(cross);
+                mark = check = new CheckMarkButton();
+                mark.Style = CheckMarkTab["CheckMarkButton"] as Style;
+            }
+            else
+            {
+                grid.Children.Remove(check);
+                mark = cross = new ErrorCrossButton();
+                mark.Style = ErrorCrossTab["ErrorCrossButton"] as Style;
+                check = null;
+            }
+            mark.HorizontalAlignment = HorizontalAlignment.Left;
+            mark.VerticalAlignment = VerticalAlignment.Center;
+            mark.Width = 15;
+            mark.Height = 15;
+            Grid.SetRow(mark, row);
+            Grid.SetColumn(mark, 2);
+            grid.Children.Add(mark);
+        }
+
+        /// <summary>
+        /// Checking one of the two column-name options unchecks the other. They are told apart by
+        /// Name.
+        /// </summary>
+        private void MutuallyExclusiveHeaderOption_Click(object sender, RoutedEventArgs e)
+        {
+            CheckBox clickedOption = (CheckBox)sender;
+            if (clickedOption.IsChecked == true)
+            {
+                if (clickedOption.Name == "ChkUsePrefixAsColumnNames")
+                {
+                    CurrentSession.ChkUseFileHeaderAsColumnNames.IsChecked = false;
+                }
+                else
+                {
+                    CurrentSession.ChkUsePrefixAsColumnNames.IsChecked = false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads the current session's file as a run would. DataTransferWorker_GetFileData reads
+        /// ExecutingSession, so it is pointed at the current session, but only while no transfer
+        /// runs. Returns null, after telling the user why, when there is nothing to show.
+        /// </summary>
+        private Tuple<string[], List<string[]>> GetPreviewFileData()
+        {
+            if (IsExecuting)
+            {
+                MessageBox.Show(this, "A transfer is running. Please wait until it has finished and try again.", "Preview", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return null;
+            }
+
+            ExecutingSession = CurrentSession;
+            Tuple<string[], List<string[]>> fileData = DataTransferWorker_GetFileData();
+            if (fileData.Item1 == null)
+            {
+                MessageBox.Show(this, "No columns could be read. Connect the file and choose how to name the columns.", "Preview", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return null;
+            }
+            return fileData;
+        }
+
+        // Shows the column names a run would create.
+        private void btnPreviewColumn_Click(object sender, RoutedEventArgs e)
+        {
+            Tuple<string[], List<string[]>> fileData = GetPreviewFileData();
+            if (fileData != null)
+            {
+                MessageBox.Show(this, string.Join("\n", fileData.Item1), "Header Columns", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+        }
+
+        // Shows the rows a run would insert, under the column names, in a plain table window.
+        private void PreFileBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Tuple<string[], List<string[]>> fileData = GetPreviewFileData();
+            if (fileData == null)
+            {
+                return;
+            }
+
+            DataGrid thisDataGrid = new DataGrid { AutoGenerateColumns = false, IsReadOnly = true, ItemsSource = fileData.Item2 };
+            for (int i = 0; i < fileData.Item1.Length; i++)
+            {
+                thisDataGrid.Columns.Add(new DataGridTextColumn { Header = fileData.Item1[i], Binding = new Binding("[" + i + "]") });
+            }
+            new Window { Title = "Preview File", Content = thisDataGrid, Owner = this, Width = 700, Height = 450 }.Show();
+        }
         private void CmbDataBasesAvail_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) { }
         private void CmbDataBasesAvail_PreviewKeyDown(object sender, KeyEventArgs e) { }
         private void CmbDataBasesAvail_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) { }
