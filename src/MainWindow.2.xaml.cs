@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.OleDb;
+using System.Linq;
 using System.Drawing.Imaging;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -730,9 +731,63 @@ namespace FileToMySQL
             }
             new Window { Title = "Preview File", Content = thisDataGrid, Owner = this, Width = 700, Height = 450 }.Show();
         }
-        private void CmbDataBasesAvail_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) { }
-        private void CmbDataBasesAvail_PreviewKeyDown(object sender, KeyEventArgs e) { }
-        private void CmbDataBasesAvail_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e) { }
-        private void thisPlayBtn_Click(object sender, RoutedEventArgs e) { }
+        /// <summary>
+        /// Opening the database list fills it with the databases of the server the session is
+        /// connected to. A session that is not connected keeps the list as it is.
+        /// </summary>
+        private void CmbDataBasesAvail_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (CurrentSession.thisDBTools == null || !CurrentSession.thisDBTools.IsConnected)
+            {
+                return;
+            }
+
+            try
+            {
+                CurrentSession.thisDBTools.RunQuery("SHOW DATABASES", 4000);
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            CurrentSession.CmbDataBasesAvail.ItemsSource = CurrentSession.thisDBTools.m_objResultSet.Tables[0].Rows.Cast<System.Data.DataRow>()
+                .Select(row => new { Text = row[0].ToString(), Value = row[0].ToString() }).ToList();
+        }
+
+        private void CmbDataBasesAvail_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                SelectDatabase();
+            }
+        }
+
+        private void CmbDataBasesAvail_PreviewLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            SelectDatabase();
+        }
+
+        /// <summary>
+        /// Marks Database Status as connected when the session's connection can switch to the
+        /// database named in the box. No message box here: focus moves often.
+        /// </summary>
+        private void SelectDatabase()
+        {
+            bool isSelected = false;
+            if (CurrentSession.thisDBTools != null && CurrentSession.thisDBTools.IsConnected)
+            {
+                try
+                {
+                    CurrentSession.thisDBTools.RunQuery("Use " + QuoteIdentifier(CurrentSession.CmbDataBasesAvail.Text), 4000);
+                    isSelected = true;
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            ShowStatusMark(CurrentSession.thisGrid8_0, 0, isSelected, ref CurrentSession.thisCMB11, ref CurrentSession.thisCMB10);
+            CurrentSession.lblDatabaseConnectionResult.Content = isSelected ? "Connected" : "Not Connected";
+        }
     }
 }

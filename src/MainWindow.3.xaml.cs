@@ -175,43 +175,6 @@ namespace FileToMySQL
                 // finished or stopped on abort.
                 ExecutingSession.eventHandler.WaitOne(); // Will block until the last thread sets it.
 
-                ExecutingSession.thisProgBar.Dispatcher.Invoke(DispatcherPriority.Normal,
-                  new Action(() =>
-                  {
-                      // Setting IsIndeterminate back to true is also what ends the
-                      // ProgressBarUpdaterWorker loop.
-                      ExecutingSession.thisProgBar.IsIndeterminate = true;
-                      ExecutingSession.thisProgBar.Visibility = Visibility.Hidden;
-                  }));
-
-                ExecutingSession.lblDataTransferStatus.Dispatcher.Invoke(DispatcherPriority.Normal,
-                  new Action(() =>
-                  {
-                      ExecutingSession.lblDataTransferStatus.Visibility = Visibility.Hidden;
-                  }));
-
-
-                ExecutingSession.thisGrid7_2.Dispatcher.Invoke(DispatcherPriority.Normal,
-                  new Action(() =>
-                  {
-                      // The stop button is replaced by a fresh play button wired to
-                      // thisPlayBtn_Click, which allows a new run.
-                      ExecutingSession.thisGrid7_2.Children.Remove(ExecutingSession.thisStopBtn);
-                      Style PlayERButtonStyle = PlayTab[
-                          "PlayButton"] as Style;
-                      ExecutingSession.thisPlayBtn = new FileToMySQL.PlayButton();
-                      ExecutingSession.thisPlayBtn.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-                      ExecutingSession.thisPlayBtn.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-                      ExecutingSession.thisPlayBtn.Style = PlayERButtonStyle;
-                      ExecutingSession.thisPlayBtn.Width = 45;
-                      ExecutingSession.thisPlayBtn.Height = 45;
-                      ExecutingSession.thisPlayBtn.IsEnabled = true;
-                      ExecutingSession.thisPlayBtn.Click += new System.Windows.RoutedEventHandler(thisPlayBtn_Click);
-                      Grid.SetRow(ExecutingSession.thisPlayBtn, 0);
-                      Grid.SetColumn(ExecutingSession.thisPlayBtn, 1);
-                      ExecutingSession.thisGrid7_2.Children.Add(ExecutingSession.thisPlayBtn);
-                  }));
-
                 // The abort flag decides how the result is shown. When aborted, the generated
                 // SELECT is discarded and both steps are marked as not done.
                 if (!ExecutingSession.m_abort)
@@ -384,10 +347,83 @@ namespace FileToMySQL
             }
             finally
             {
+                ExecutingSession.thisProgBar.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      // Setting IsIndeterminate back to true is also what ends the
+                      // ProgressBarUpdaterWorker loop.
+                      ExecutingSession.thisProgBar.IsIndeterminate = true;
+                      ExecutingSession.thisProgBar.Visibility = Visibility.Hidden;
+                  }));
+
+                ExecutingSession.lblDataTransferStatus.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      ExecutingSession.lblDataTransferStatus.Visibility = Visibility.Hidden;
+                  }));
+
+
+                ExecutingSession.thisGrid7_2.Dispatcher.Invoke(DispatcherPriority.Normal,
+                  new Action(() =>
+                  {
+                      // The stop button is replaced by a fresh play button wired to
+                      // thisPlayBtn_Click, which allows a new run.
+                      ExecutingSession.thisGrid7_2.Children.Remove(ExecutingSession.thisStopBtn);
+                      Style PlayERButtonStyle = PlayTab[
+                          "PlayButton"] as Style;
+                      ExecutingSession.thisPlayBtn = new FileToMySQL.PlayButton();
+                      ExecutingSession.thisPlayBtn.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+                      ExecutingSession.thisPlayBtn.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                      ExecutingSession.thisPlayBtn.Style = PlayERButtonStyle;
+                      ExecutingSession.thisPlayBtn.Width = 45;
+                      ExecutingSession.thisPlayBtn.Height = 45;
+                      ExecutingSession.thisPlayBtn.IsEnabled = true;
+                      ExecutingSession.thisPlayBtn.Click += new System.Windows.RoutedEventHandler(thisPlayBtn_Click);
+                      Grid.SetRow(ExecutingSession.thisPlayBtn, 0);
+                      Grid.SetColumn(ExecutingSession.thisPlayBtn, 1);
+                      ExecutingSession.thisGrid7_2.Children.Add(ExecutingSession.thisPlayBtn);
+                  }));
+
                 // IsExecuting is cleared in finally, so it is reset even when creation or transfer
                 // throws.
                 IsExecuting = false;
             }
+        }
+
+        /// <summary>
+        /// Starts a run for the current session unless one is going on. The play button gives way
+        /// to a stop button, which sets m_abort, and DataTransferWorker_DoWork runs on the
+        /// session's worker.
+        /// </summary>
+        private void thisPlayBtn_Click(object sender, RoutedEventArgs e)
+        {
+            if (IsExecuting)
+            {
+                MessageBox.Show(this, "A transfer is running. Please wait until it has finished and try again.", "Data Transfer", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+
+            IsExecuting = true;
+            ExecutingSession = CurrentSession;
+            ExecutingSession.DBName = ExecutingSession.CmbDataBasesAvail.Text;
+
+            ExecutingSession.thisGrid7_2.Children.Remove(ExecutingSession.thisPlayBtn);
+            ExecutingSession.thisStopBtn = new FileToMySQL.StopButton();
+            ExecutingSession.thisStopBtn.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+            ExecutingSession.thisStopBtn.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+            ExecutingSession.thisStopBtn.Style = StopTab["StopButton"] as Style;
+            ExecutingSession.thisStopBtn.Width = 45;
+            ExecutingSession.thisStopBtn.Height = 45;
+            ExecutingSession.thisStopBtn.Click += (stopSender, stopArgs) => ExecutingSession.m_abort = true;
+            Grid.SetRow(ExecutingSession.thisStopBtn, 0);
+            Grid.SetColumn(ExecutingSession.thisStopBtn, 1);
+            ExecutingSession.thisGrid7_2.Children.Add(ExecutingSession.thisStopBtn);
+
+            ExecutingSession.thisProgBar.Visibility = Visibility.Visible;
+            ExecutingSession.lblDataTransferStatus.Visibility = Visibility.Visible;
+            ExecutingSession.DataTransferWorker = new BackgroundWorker();
+            ExecutingSession.DataTransferWorker.DoWork += DataTransferWorker_DoWork;
+            ExecutingSession.DataTransferWorker.RunWorkerAsync();
         }
 
         void ProgressBarUpdaterWorker_DoWork(object sender, DoWorkEventArgs e)
