@@ -6,7 +6,7 @@ set -euo pipefail
 user="${FTM_DB_USER:-filetomysql}"
 password="${FTM_DB_PASSWORD:-filetomysql}"
 
-if ! command -v mariadbd >/dev/null 2>&1; then
+if [ ! -x /usr/sbin/mariadbd ]; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y mariadb-server
 fi
