@@ -115,6 +115,8 @@ namespace FileToMySQL
 
                 List<string[]>[] threadData = null;
                 int m_nThreadCnt = GetOptionForMaxSimultaneousConnectionsFromExecutingSession;
+                // With no thread nothing would release the wait below.
+                if (m_nThreadCnt < 1) throw new Exception("Max Run Threads must be at least 1.");
                 int resultNo = 0;
                 int m_nThreadCntAux = 0;
                 // The counter is set to the full thread count before any thread starts. Each
@@ -122,6 +124,7 @@ namespace FileToMySQL
                 // releases the wait below.
                 ExecutingSession.m_NoOfThreadsNotYetCompleted = m_nThreadCnt;
                 ExecutingSession.m_NoOfRecordsAdded = 0;
+                ExecutingSession.m_LastInsertError = null;
                 ExecutingSession.m_NoTotalRecordsToBeAdded = rows.Count;
                 m_nThreadCntAux = m_nThreadCnt;
                 // Rows are split evenly across threads, and the remainder goes to the first
@@ -175,9 +178,10 @@ namespace FileToMySQL
                 // finished or stopped on abort.
                 ExecutingSession.eventHandler.WaitOne(); // Will block until the last thread sets it.
 
-                // The abort flag decides how the result is shown. When aborted, the generated
-                // SELECT is discarded and both steps are marked as not done.
-                if (!ExecutingSession.m_abort)
+                // The abort flag and the insert threads' last error decide how the result is shown.
+                // When aborted or when a row failed, the generated SELECT is discarded and both
+                // steps are marked as not done.
+                if (!ExecutingSession.m_abort && ExecutingSession.m_LastInsertError == null)
                 {
                     ExecutingSession.lblDataTransferResult.Dispatcher.Invoke(DispatcherPriority.Normal,
                       new Action(() =>
@@ -328,6 +332,11 @@ namespace FileToMySQL
                 // The abort flag is reset after each run, successful or failed, so the next run
                 // starts with inserts enabled.
                 ExecutingSession.m_abort = false;
+                if (ExecutingSession.m_LastInsertError != null)
+                {
+                    throw new Exception((ExecutingSession.m_NoTotalRecordsToBeAdded - ExecutingSession.m_NoOfRecordsAdded) +
+                      " of " + ExecutingSession.m_NoTotalRecordsToBeAdded + " rows were not transferred. " + ExecutingSession.m_LastInsertError);
+                }
             }
             catch (Exception ex)
             {
@@ -527,6 +536,7 @@ namespace FileToMySQL
                         dbObjForThread = new DbTools();
                         dbObjForThread.ConnectionStr = connectionStr;
                         dbObjForThread.Connect();
+                        if (!dbObjForThread.IsConnected) throw new Exception(dbObjForThread.ConnectionLastError);
                         foreach (string[] values in recordsForThread)
                         {
                             try
@@ -535,19 +545,24 @@ namespace FileToMySQL
                                 // in the table.
                                 if (ExecutingSession.m_abort) break;
                                 LogToDatabase(dbObjForThread, sInsertStr, values);
-                                // LogToDatabase catches its own errors, so this counts each row
-                                // handed to it.
+                                // LogToDatabase throws when the row is not inserted, so only
+                                // inserted rows are counted.
                                 Interlocked.Increment(ref ExecutingSession.m_NoOfRecordsAdded);
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                // The row is skipped and the run is reported as not transferred.
+                                ExecutingSession.m_LastInsertError = ex.Message;
                             }
                         }
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                // A thread whose connection fails inserts none of its rows, and the run is
+                // reported as not transferred.
+                ExecutingSession.m_LastInsertError = ex.Message;
             }
             finally
             {
@@ -580,13 +595,14 @@ namespace FileToMySQL
                 }
                 // Each value replaces a '{n}' slot inside single quotes, so it is escaped first. A
                 // null element formats as an empty string and is stored as ''. A row with fewer
-                // values than columns makes Format throw, and that row is skipped by the catch
-                // below. Extra values beyond the column count are ignored.
+                // values than columns makes Format throw, and that error, like a failed insert, goes
+                // to the caller. Extra values beyond the column count are ignored.
                 sQuery = string.Format(sInsertStr, escapedValues);
                 objDb.ExecuteSQL(sQuery, 4000, null);
             }
             catch
             {
+                throw;
             }
         }
 

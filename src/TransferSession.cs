@@ -104,6 +104,7 @@ namespace FileToMySQL
         public int m_NoOfThreadsNotYetCompleted;
         public int m_NoOfRecordsAdded;
         public int m_NoTotalRecordsToBeAdded;
+        public string m_LastInsertError;
         public AutoResetEvent eventHandler = new AutoResetEvent(false);
 
         public string SaveFilePath;
