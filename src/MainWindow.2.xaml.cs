@@ -696,7 +696,16 @@ namespace FileToMySQL
             }
 
             ExecutingSession = CurrentSession;
-            Tuple<string[], List<string[]>> fileData = DataTransferWorker_GetFileData();
+            Tuple<string[], List<string[]>> fileData;
+            try
+            {
+                fileData = DataTransferWorker_GetFileData();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "The file could not be read: " + ex.Message, "Preview", MessageBoxButton.OK, MessageBoxImage.Error);
+                return null;
+            }
             if (fileData.Item1 == null)
             {
                 MessageBox.Show(this, "No columns could be read. Connect the file and choose how to name the columns.", "Preview", MessageBoxButton.OK, MessageBoxImage.Asterisk);

@@ -32,7 +32,7 @@ namespace FileToMySQL
         /// Returns the column names and the data rows for the executing session's file. The header
         /// option and the prefix option are each checked independently, and the file type picks the
         /// reader. Columns stay null when neither option is set or when the file yields no rows,
-        /// and FileData is then empty.
+        /// and FileData is then empty. A file that cannot be read to its end throws.
         /// </summary>
         public Tuple<String[], List<String[]>> DataTransferWorker_GetFileData()
         {
@@ -49,8 +49,8 @@ namespace FileToMySQL
                         string firstWorksheetName = "";
 
                         // The first entry of the OLE DB table schema is used as the sheet to read.
-                        // An empty schema is turned into an exception so that it falls into the
-                        // catch below.
+                        // An empty schema is turned into an exception, which goes to the caller
+                        // like any other read error.
                         DataTable excelSchema = ExecutingSession.FileConnectionExcel.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
                         if (excelSchema == null || excelSchema.Rows.Count < 1)
                         {
@@ -135,7 +135,7 @@ namespace FileToMySQL
                     }
                     catch (Exception)
                     {
-
+                        throw;
                     }
                 }
                 if (ExecutingSession.FileType == TransferSession.FileConnectionType.Text)
@@ -226,6 +226,7 @@ namespace FileToMySQL
 
                         // After a read failure the parser is recreated so the session can still
                         // retry. If even opening the file fails, the connection is set to null.
+                        // The read error then goes to the caller.
                         try
                         {
                             ExecutingSession.FileConnectionTxt = new TextFieldParser(this.ExecutingSession.strFileName);
@@ -234,6 +235,7 @@ namespace FileToMySQL
                         {
                             ExecutingSession.FileConnectionTxt = null;
                         }
+                        throw;
                     }
                 }
                 if (ExecutingSession.FileType == TransferSession.FileConnectionType.Csv)
@@ -323,6 +325,7 @@ namespace FileToMySQL
                         {
                             ExecutingSession.FileConnectionCsv = null;
                         }
+                        throw;
                     }
 
                 }
@@ -392,7 +395,7 @@ namespace FileToMySQL
                     }
                     catch (Exception)
                     {
-
+                        throw;
                     }
                 }
                 if (ExecutingSession.FileType == TransferSession.FileConnectionType.Text)
@@ -463,6 +466,7 @@ namespace FileToMySQL
                         {
                             ExecutingSession.FileConnectionTxt = null;
                         }
+                        throw;
                     }
                 }
                 if (ExecutingSession.FileType == TransferSession.FileConnectionType.Csv)
@@ -529,6 +533,7 @@ namespace FileToMySQL
                         {
                             ExecutingSession.FileConnectionCsv = null;
                         }
+                        throw;
                     }
                 }
             }
