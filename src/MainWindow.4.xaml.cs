@@ -604,7 +604,11 @@ namespace FileToMySQL
                 // The path is stored before writing, so a later save offers to overwrite this same
                 // file.
                 CurrentSession.SaveFilePath = fileName;
-                StreamWriter thisFile = new StreamWriter(fileName);
+                StreamWriter thisFile = OpenSessionFile(fileName);
+                if (thisFile == null)
+                {
+                    return;
+                }
 
                 XmlDocument doc = new XmlDocument();
                 // The element and attribute names written here must match the nodes that the open
@@ -722,6 +726,23 @@ namespace FileToMySQL
 
 
         /// <summary>
+        /// Opens a session file for writing. A path that cannot be written, such as a folder
+        /// without write rights or a file open elsewhere, is reported and gives null.
+        /// </summary>
+        private StreamWriter OpenSessionFile(string fileName)
+        {
+            try
+            {
+                return new StreamWriter(fileName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "Save Session", MessageBoxButton.OK, MessageBoxImage.Error);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Rewrites the session file at the already stored save path, producing the same XML layout
         /// as Save As. It assumes SaveFilePath is set, which the caller checks first.
         /// </summary>
@@ -730,7 +751,11 @@ namespace FileToMySQL
             var fileName = CurrentSession.SaveFilePath;
 
             // StreamWriter overwrites any existing file at this path.
-            StreamWriter thisFile = new StreamWriter(fileName);
+            StreamWriter thisFile = OpenSessionFile(fileName);
+            if (thisFile == null)
+            {
+                return;
+            }
 
             XmlDocument doc = new XmlDocument();
             XmlNode session_node = doc.CreateElement("FileToMySQL");
@@ -902,26 +927,39 @@ namespace FileToMySQL
             {
                 var fileName = openFileDialog.FileName;
                 this.CurrentSession = new TransferSession();
-                string xmlString = File.ReadAllText(fileName);
+                try
+                {
+                    string xmlString = File.ReadAllText(fileName);
 
-                XmlDocument doc = new XmlDocument();
-                // With no resolver, external resources such as DTDs or entities named in the file
-                // are not fetched while the XML is parsed.
-                doc.XmlResolver = null;
-                doc.LoadXml(xmlString);
+                    XmlDocument doc = new XmlDocument();
+                    // With no resolver, external resources such as DTDs or entities named in the file
+                    // are not fetched while the XML is parsed.
+                    doc.XmlResolver = null;
+                    doc.LoadXml(xmlString);
 
-                XmlNode session_node = doc.SelectSingleNode("FileToMySQL");
-                // The "//" paths match the element at any depth under FileToMySQL. A section that
-                // is missing yields null, and that null is passed on to AddSession.
-                XmlNode dbConnection_node = doc.SelectSingleNode("FileToMySQL//dataBaseConnection");
-                XmlNode fileConnection_node = doc.SelectSingleNode("FileToMySQL//fileConnection");
-                XmlNode dataTransfer_node = doc.SelectSingleNode("FileToMySQL//dataTransfer");
-                XmlNode dataResults_node = doc.SelectSingleNode("FileToMySQL//dataResults");
-                AddSession(session_node, dbConnection_node, fileConnection_node, dataTransfer_node, dataResults_node);
-                // The opened path becomes the save path, so saving this session later offers to
-                // overwrite the same file.
-                this.CurrentSession.SaveFilePath = fileName;
-                
+                    XmlNode session_node = doc.SelectSingleNode("FileToMySQL");
+                    // The "//" paths match the element at any depth under FileToMySQL. A section that
+                    // is missing yields null, and that null is passed on to AddSession.
+                    XmlNode dbConnection_node = doc.SelectSingleNode("FileToMySQL//dataBaseConnection");
+                    XmlNode fileConnection_node = doc.SelectSingleNode("FileToMySQL//fileConnection");
+                    XmlNode dataTransfer_node = doc.SelectSingleNode("FileToMySQL//dataTransfer");
+                    XmlNode dataResults_node = doc.SelectSingleNode("FileToMySQL//dataResults");
+                    AddSession(session_node, dbConnection_node, fileConnection_node, dataTransfer_node, dataResults_node);
+                    // The opened path becomes the save path, so saving this session later offers to
+                    // overwrite the same file.
+                    this.CurrentSession.SaveFilePath = fileName;
+                }
+                catch (Exception ex)
+                {
+                    // A damaged or foreign file is reported instead of ending the program, and the
+                    // selected tab's session is current again in place of the empty one set above.
+                    TabItemSession selected = SelectedTabItemSession();
+                    if (selected != null)
+                    {
+                        this.CurrentSession = selected.TransferSession;
+                    }
+                    MessageBox.Show(this, ex.Message, "Open Session", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 
