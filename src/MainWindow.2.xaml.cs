@@ -332,16 +332,16 @@ namespace FileToMySQL
             }
             catch (Exception e)
             {
-                // A message containing "not registered" gets a download hint added. Every other
-                // error is thrown again with the same message but a new exception object, so the
-                // original stack trace and exception type are lost.
+                // A message containing "not registered" gets a download hint added, with the
+                // original error as its inner exception. Every other error is thrown again as it
+                // is.
                 if (e.Message.IndexOf("not registered") > -1)
                 {
-                    throw new Exception(e.Message + "\nPlease download Microsoft Access 2013 Runtime and try again.");
+                    throw new Exception(e.Message + "\nPlease download Microsoft Access 2013 Runtime and try again.", e);
                 }
                 else
                 {
-                    throw new Exception(e.Message);
+                    throw;
                 }
 
             }

@@ -113,9 +113,9 @@ namespace FileToMySQL
             get
             {
                 string returnValue = "";
-                // Trim removes all leading and trailing whitespace, so a whitespace-only delimiter
-                // such as a single tab comes back as an empty string.
-                CurrentSession.txtDelimiter.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => { returnValue = CurrentSession.txtDelimiter.Text.Trim(); }));
+                // Whitespace around the delimiter is trimmed, but a whitespace-only delimiter such
+                // as a single tab is kept as it is.
+                CurrentSession.txtDelimiter.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => { string delimiter = CurrentSession.txtDelimiter.Text; returnValue = delimiter.Trim().Length > 0 ? delimiter.Trim() : delimiter; }));
                 return returnValue;
             }
         }
@@ -205,7 +205,7 @@ namespace FileToMySQL
             get
             {
                 string returnValue = "";
-                ExecutingSession.txtDelimiter.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => { returnValue = ExecutingSession.txtDelimiter.Text.Trim(); }));
+                ExecutingSession.txtDelimiter.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => { string delimiter = ExecutingSession.txtDelimiter.Text; returnValue = delimiter.Trim().Length > 0 ? delimiter.Trim() : delimiter; }));
                 return returnValue;
             }
         }
