@@ -15,7 +15,7 @@ using System.Windows.Threading;
 namespace FileToMySQL
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Builds a session tab: its header buttons, the four groups and the saved settings.
     /// </summary>
     public partial class MainWindow : Window
     {

@@ -19,7 +19,7 @@ using WpfAnimatedGif;
 namespace FileToMySQL
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// The database and file connection groups, the attached file, previews, the database list.
     /// </summary>
     public partial class MainWindow : Window
     {

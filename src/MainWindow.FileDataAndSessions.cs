@@ -21,7 +21,7 @@ using DataTransfer;
 namespace FileToMySQL
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// Reading the file for a run or a preview; closing, saving and opening sessions; the File menu.
     /// </summary>
     public partial class MainWindow : Window
     {

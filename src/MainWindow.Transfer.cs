@@ -16,7 +16,7 @@ using System.Windows.Threading;
 namespace FileToMySQL
 {
     /// <summary>
-    /// Interaction logic for MainWindow.xaml
+    /// The transfer: create the table, insert the rows on several threads, show the result.
     /// </summary>
     public partial class MainWindow : Window
     {
