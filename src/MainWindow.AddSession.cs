@@ -21,13 +21,14 @@ namespace FileToMySQL
     {
         /// <summary>
         /// Builds one transfer-session tab, fills it from saved settings where given, and makes it
-        /// the current session. Each node is optional: thisND gives the tab name, thisND2 the
-        /// server connection, thisND3 the file, thisND4 the table and column options, thisND5 the
-        /// saved queries and notes. A null node leaves that section at its defaults. A non-null
+        /// the current session. Each node is optional: sessionNode gives the tab name,
+        /// dbConnectionNode the server connection, fileConnectionNode the file, dataTransferNode
+        /// the table and column options, dataResultsNode the saved queries and notes. A null node
+        /// leaves that section at its defaults. A non-null
         /// node must carry every attribute read from it, because GetNamedItem returns null for a
         /// missing one and reading .Value then throws.
         /// </summary>
-        public void AddSession(XmlNode thisND,XmlNode thisND2,XmlNode thisND3,XmlNode thisND4,XmlNode thisND5)
+        public void AddSession(XmlNode sessionNode,XmlNode dbConnectionNode,XmlNode fileConnectionNode,XmlNode dataTransferNode,XmlNode dataResultsNode)
         {
             TabItem thisTabItem = new TabItem();
             TransferSession thisSession = new TransferSession();
@@ -53,12 +54,12 @@ namespace FileToMySQL
             // The label reads SessionCount before it is incremented. The first unnamed session
             // therefore shows the counter's starting value.
             thisLbl.Content = "Session " + SessionCount.ToString();
-            if (thisND!=null)
+            if (sessionNode!=null)
             {
                 // A saved sessionName overrides the numbered default. SessionCount still
                 // increments below, so later default names continue the count, including restored
                 // sessions.
-                thisLbl.Content = thisND.Attributes.GetNamedItem("sessionName", thisND.OwnerDocument.BaseURI).Value;
+                thisLbl.Content = sessionNode.Attributes.GetNamedItem("sessionName", sessionNode.OwnerDocument.BaseURI).Value;
             }
             SessionCount++;
             thisGrd.Children.Add(thisLbl);
@@ -78,7 +79,7 @@ namespace FileToMySQL
             // - 1, the position the tab will get at the end of this method. The close and save
             // handlers receive it as a string in Tag.
             cb.Tag = (TabSession.Items.Count-1).ToString();
-            cb.Click += thisC_Click;
+            cb.Click += CloseSessionButton_Click;
             // The Z-index of 80 keeps the button above the label in the header grid. That matters
             // when a long session name in the Auto column overflows into the button columns.
             Panel.SetZIndex(cb, 80);
@@ -93,7 +94,7 @@ namespace FileToMySQL
             sb.IsEnabled = true;
             Panel.SetZIndex(sb, 80);
             sb.Tag = (TabSession.Items.Count - 1).ToString();
-            sb.Click += thisC2_Click;
+            sb.Click += SaveSessionButton_Click;
             thisGrd.Children.Add(sb);
             Grid.SetRow(sb, 0);
             Grid.SetColumn(sb, 1);
@@ -188,14 +189,14 @@ namespace FileToMySQL
 
             // The checkbox sits in column 1 with no label in column 0. Row 1 holds only this
             // option, between the server name and the username.
-            thisSession.thisCheck = new CheckBox();
-            thisSession.thisCheck.Height = 22;
-            thisSession.thisCheck.Content = "Use Windows Authentication"; 
-            thisSession.thisCheck.Checked += thisCheck_Checked;
-            thisSession.thisCheck.Unchecked += thisCheck_Unchecked;
-            Grid.SetRow(thisSession.thisCheck, 1);
-            Grid.SetColumn(thisSession.thisCheck, 1);
-            thisGrid3_0.Children.Add(thisSession.thisCheck);
+            thisSession.ChkUseWindowsAuthentication = new CheckBox();
+            thisSession.ChkUseWindowsAuthentication.Height = 22;
+            thisSession.ChkUseWindowsAuthentication.Content = "Use Windows Authentication"; 
+            thisSession.ChkUseWindowsAuthentication.Checked += ChkUseWindowsAuthentication_Checked;
+            thisSession.ChkUseWindowsAuthentication.Unchecked += ChkUseWindowsAuthentication_Unchecked;
+            Grid.SetRow(thisSession.ChkUseWindowsAuthentication, 1);
+            Grid.SetColumn(thisSession.ChkUseWindowsAuthentication, 1);
+            thisGrid3_0.Children.Add(thisSession.ChkUseWindowsAuthentication);
 
             Label thisLbl3_1 = new Label();
             thisLbl3_1.Content = "Username:";
@@ -230,22 +231,23 @@ namespace FileToMySQL
             Grid.SetColumn(thisSession.txtPassword, 1);
             thisGrid3_0.Children.Add(thisSession.txtPassword);
 
-            if (thisND2 != null)
+            if (dbConnectionNode != null)
             {
-                thisSession.txtServerName.Text = thisND2.Attributes.GetNamedItem("ServerName", thisND2.OwnerDocument.BaseURI).Value;
-                // Setting IsChecked raises Checked or Unchecked, so thisCheck_Checked or
-                // thisCheck_Unchecked runs here during restore. That happens before
-                // UseWindowsAuthentication is assigned on the next line. Only the exact string "1"
+                thisSession.txtServerName.Text = dbConnectionNode.Attributes.GetNamedItem("ServerName", dbConnectionNode.OwnerDocument.BaseURI).Value;
+                // Setting IsChecked raises Checked or Unchecked, so
+                // ChkUseWindowsAuthentication_Checked or ChkUseWindowsAuthentication_Unchecked runs
+                // here during restore. That happens before UseWindowsAuthentication is assigned on
+                // the next line. Only the exact string "1"
                 // counts as true; "0", "true" or any other value gives false.
-                thisSession.thisCheck.IsChecked = (thisND2.Attributes.GetNamedItem("UsesWindowsAuthentication", thisND2.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.ChkUseWindowsAuthentication.IsChecked = (dbConnectionNode.Attributes.GetNamedItem("UsesWindowsAuthentication", dbConnectionNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
                 // The flag is set directly as well as through the checkbox. Its final value comes
                 // from the attribute, not from whatever the Checked handler did.
-                thisSession.UseWindowsAuthentication = (thisND2.Attributes.GetNamedItem("UsesWindowsAuthentication", thisND2.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.UseWindowsAuthentication = (dbConnectionNode.Attributes.GetNamedItem("UsesWindowsAuthentication", dbConnectionNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
                 // Username and password are stored as ciphertext in the saved settings and
                 // decrypted before display. A stored value that does not decrypt fails here, and
                 // the rest of the tab is never built.
-                thisSession.txtUsername.Text = DataTransfer.StringCipher.Decrypt(thisND2.Attributes.GetNamedItem("Username", thisND2.OwnerDocument.BaseURI).Value, "SESSION_CIPHER_PASSPHRASE");
-                thisSession.txtPassword.Password = DataTransfer.StringCipher.Decrypt(thisND2.Attributes.GetNamedItem("Password", thisND2.OwnerDocument.BaseURI).Value, "SESSION_CIPHER_PASSPHRASE");
+                thisSession.txtUsername.Text = DataTransfer.StringCipher.Decrypt(dbConnectionNode.Attributes.GetNamedItem("Username", dbConnectionNode.OwnerDocument.BaseURI).Value, "SESSION_CIPHER_PASSPHRASE");
+                thisSession.txtPassword.Password = DataTransfer.StringCipher.Decrypt(dbConnectionNode.Attributes.GetNamedItem("Password", dbConnectionNode.OwnerDocument.BaseURI).Value, "SESSION_CIPHER_PASSPHRASE");
             }
 
 
@@ -565,11 +567,11 @@ namespace FileToMySQL
             Grid.SetRow(thisGrp2_2, 0);
             Grid.SetColumn(thisGrp2_2, 0);
 
-            if (thisND3 != null)
+            if (fileConnectionNode != null)
             {                
                 // Only the path text is restored at this point. The file is loaded at the end of
                 // the method, once the session is registered.
-                thisSession.txtFilePath.Text = thisND3.Attributes.GetNamedItem("File", thisND3.OwnerDocument.BaseURI).Value;
+                thisSession.txtFilePath.Text = fileConnectionNode.Attributes.GetNamedItem("File", fileConnectionNode.OwnerDocument.BaseURI).Value;
             }
 
             thisSession.thisGrid6_0 = new Grid();
@@ -1059,30 +1061,30 @@ namespace FileToMySQL
             thisGrp3_0_2.Children.Add(thisSession.txtMaxSimConnections);
 
 
-            if (thisND4 != null)
+            if (dataTransferNode != null)
             {
                 // The combo box is editable and has no items yet, so only its text is restored.
                 // The saved database name shows as typed text, not as a selected item.
-                thisSession.CmbDataBasesAvail.Text = thisND4.Attributes.GetNamedItem("DBName", thisND4.OwnerDocument.BaseURI).Value;
-                thisSession.txtSchemaTableName.Text = thisND4.Attributes.GetNamedItem("schemaTable", thisND4.OwnerDocument.BaseURI).Value;
+                thisSession.CmbDataBasesAvail.Text = dataTransferNode.Attributes.GetNamedItem("DBName", dataTransferNode.OwnerDocument.BaseURI).Value;
+                thisSession.txtSchemaTableName.Text = dataTransferNode.Attributes.GetNamedItem("schemaTable", dataTransferNode.OwnerDocument.BaseURI).Value;
                 // Only "1" enables each of these options. Any other stored value, including
                 // "true", turns it off. That overrides the defaults of checked for recreate and
                 // for quotes.
-                thisSession.RecreateTableIfExists.IsChecked = (thisND4.Attributes.GetNamedItem("recreateIfExists", thisND4.OwnerDocument.BaseURI).Value == "1") ? true : false;
-                thisSession.thisHasFieldsEnclosedInQuotes.IsChecked = (thisND4.Attributes.GetNamedItem("hasFieldsEnclosedInQuotes", thisND4.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.RecreateTableIfExists.IsChecked = (dataTransferNode.Attributes.GetNamedItem("recreateIfExists", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.thisHasFieldsEnclosedInQuotes.IsChecked = (dataTransferNode.Attributes.GetNamedItem("hasFieldsEnclosedInQuotes", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
                 // The delimiter is restored as raw text. A saved empty string replaces the ","
                 // default.
-                thisSession.txtDelimiter.Text = thisND4.Attributes.GetNamedItem("delimiter", thisND4.OwnerDocument.BaseURI).Value;
+                thisSession.txtDelimiter.Text = dataTransferNode.Attributes.GetNamedItem("delimiter", dataTransferNode.OwnerDocument.BaseURI).Value;
                 // Both header options are restored independently. Setting IsChecked does not raise
                 // Click, so MutuallyExclusiveHeaderOption_Click does not run here, and a saved
                 // file can leave both boxes checked or both unchecked.
-                thisSession.ChkUsePrefixAsColumnNames.IsChecked = (thisND4.Attributes.GetNamedItem("UsePrefixAsColumnNames", thisND4.OwnerDocument.BaseURI).Value == "1") ? true : false;
-                thisSession.txtColumnPrefix.Text = thisND4.Attributes.GetNamedItem("PrefixAsColumnNames", thisND4.OwnerDocument.BaseURI).Value;
-                thisSession.ChkUseFileHeaderAsColumnNames.IsChecked = (thisND4.Attributes.GetNamedItem("UseFileHeaderAsColumnNames", thisND4.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.ChkUsePrefixAsColumnNames.IsChecked = (dataTransferNode.Attributes.GetNamedItem("UsePrefixAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.txtColumnPrefix.Text = dataTransferNode.Attributes.GetNamedItem("PrefixAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value;
+                thisSession.ChkUseFileHeaderAsColumnNames.IsChecked = (dataTransferNode.Attributes.GetNamedItem("UseFileHeaderAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
                 // Column width and thread count are kept as text and restored as text, with no
                 // check here that they parse as numbers. The defaults are "250" and "50".
-                thisSession.txtTableColumnWidth.Text = thisND4.Attributes.GetNamedItem("MaxColumnLength", thisND4.OwnerDocument.BaseURI).Value;
-                thisSession.txtMaxSimConnections.Text = thisND4.Attributes.GetNamedItem("MaxSessions", thisND4.OwnerDocument.BaseURI).Value;
+                thisSession.txtTableColumnWidth.Text = dataTransferNode.Attributes.GetNamedItem("MaxColumnLength", dataTransferNode.OwnerDocument.BaseURI).Value;
+                thisSession.txtMaxSimConnections.Text = dataTransferNode.Attributes.GetNamedItem("MaxSessions", dataTransferNode.OwnerDocument.BaseURI).Value;
             }
 
           
@@ -1395,12 +1397,12 @@ namespace FileToMySQL
             Grid.SetColumn(thisSession.txtQueryNotes, 1);
             thisGrp6_0_2.Children.Add(thisSession.txtQueryNotes);
 
-            if(thisND5!=null)
+            if(dataResultsNode!=null)
             {
                 // Query text and notes are restored as plain attribute values. Both attributes
                 // must exist once the node is given, even when empty.
-                thisSession.txtQueryResult.Text = thisND5.Attributes.GetNamedItem("QueryResult", thisND5.OwnerDocument.BaseURI).Value;
-                thisSession.txtQueryNotes.Text = thisND5.Attributes.GetNamedItem("QueryNotes", thisND5.OwnerDocument.BaseURI).Value;
+                thisSession.txtQueryResult.Text = dataResultsNode.Attributes.GetNamedItem("QueryResult", dataResultsNode.OwnerDocument.BaseURI).Value;
+                thisSession.txtQueryNotes.Text = dataResultsNode.Attributes.GetNamedItem("QueryNotes", dataResultsNode.OwnerDocument.BaseURI).Value;
             }
   
 
@@ -1520,9 +1522,9 @@ namespace FileToMySQL
             // set as CurrentSession and placed in TabSession before addFile is called. A missing
             // node, or an empty or null File value, skips loading, and the path stays only as text
             // in txtFilePath.
-            if (thisND3 != null)
+            if (fileConnectionNode != null)
             {
-                string thisFile= thisND3.Attributes.GetNamedItem("File", thisND3.OwnerDocument.BaseURI).Value;
+                string thisFile= fileConnectionNode.Attributes.GetNamedItem("File", fileConnectionNode.OwnerDocument.BaseURI).Value;
                 if(!String.IsNullOrEmpty(thisFile))
                 {
                     addFile(thisFile);

@@ -23,7 +23,7 @@ namespace FileToMySQL
     /// </summary>
     public partial class MainWindow : Window
     {
-        private void thisCheck_Unchecked(object sender, RoutedEventArgs e)
+        private void ChkUseWindowsAuthentication_Unchecked(object sender, RoutedEventArgs e)
         {
             CurrentSession.UseWindowsAuthentication = false;
             if (CurrentSession.txtUsername != null)
@@ -37,7 +37,7 @@ namespace FileToMySQL
             }
         }
 
-        private void thisCheck_Checked(object sender, RoutedEventArgs e)
+        private void ChkUseWindowsAuthentication_Checked(object sender, RoutedEventArgs e)
         {
             CurrentSession.UseWindowsAuthentication = true;
             if (CurrentSession.txtUsername != null)
@@ -441,19 +441,19 @@ namespace FileToMySQL
             CurrentSession.thisFileDetailsGrid.Children.Add(CurrentSession.lblFileTypeValue);
             Grid.SetColumn(CurrentSession.thisFileDetailsGrid, 1);
             CurrentSession.thisFileGrid.Children.Add(CurrentSession.thisFileDetailsGrid);
-            Style tst = CloseTabGrey["CrossButtonGrey"] as Style;
-            CrossButtonGrey crosBtn = new CrossButtonGrey();
-            crosBtn.Style = tst;
-            crosBtn.Width = 15;
-            crosBtn.Height = 15;
-            crosBtn.IsEnabled = true;
-            crosBtn.Name = "crossCntrl";
-            // The cross button calls thisC_RemoveFile, the only path shown here that can end the
-            // one-file state.
-            crosBtn.Click += thisC_RemoveFile;
-            CurrentSession.thisFileGrid.Children.Add(crosBtn);
-            Grid.SetRow(crosBtn, 0);
-            Grid.SetColumn(crosBtn, 2);
+            Style greyCrossStyle = CloseTabGrey["CrossButtonGrey"] as Style;
+            CrossButtonGrey removeFileButton = new CrossButtonGrey();
+            removeFileButton.Style = greyCrossStyle;
+            removeFileButton.Width = 15;
+            removeFileButton.Height = 15;
+            removeFileButton.IsEnabled = true;
+            removeFileButton.Name = "crossCntrl";
+            // The cross button calls RemoveFileButton_Click, the only path shown here that can end
+            // the one-file state.
+            removeFileButton.Click += RemoveFileButton_Click;
+            CurrentSession.thisFileGrid.Children.Add(removeFileButton);
+            Grid.SetRow(removeFileButton, 0);
+            Grid.SetColumn(removeFileButton, 2);
             CurrentSession.DragDropGrid.Children.Add(CurrentSession.thisFileGrid);
             // IsFileOpen is set last, after the card is added to DragDropGrid.
             CurrentSession.IsFileOpen = true;
@@ -538,7 +538,7 @@ namespace FileToMySQL
         /// <summary>
         /// Undoes addFile: the card goes, and the drop area takes a file again by drop or dialog.
         /// </summary>
-        private void thisC_RemoveFile(object sender, RoutedEventArgs e)
+        private void RemoveFileButton_Click(object sender, RoutedEventArgs e)
         {
             CurrentSession.DragDropGrid.Children.Remove(CurrentSession.thisFileGrid);
             ImageBrush brush = new ImageBrush(new BitmapImage(new Uri("pack://application:,,,/Resources/dragdrop.gif")));

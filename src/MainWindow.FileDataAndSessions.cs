@@ -551,7 +551,7 @@ namespace FileToMySQL
         /// Closes the session tab whose index is stored in the button's Tag. Tabs are rebuilt
         /// afterwards so each remaining tab's Index matches its position again.
         /// </summary>
-        private void thisC_Click(object sender, RoutedEventArgs e)
+        private void CloseSessionButton_Click(object sender, RoutedEventArgs e)
         {
             String thisTag = ((CrossButton)sender).Tag.ToString();
 
@@ -864,7 +864,7 @@ namespace FileToMySQL
         /// Saves the tab whose index is in the button's Tag. That tab becomes both the selected tab
         /// and CurrentSession before saving.
         /// </summary>
-        private void thisC2_Click(object sender, RoutedEventArgs e)
+        private void SaveSessionButton_Click(object sender, RoutedEventArgs e)
         {
             String selectedTabIndex = ((SaveButton)sender).Tag.ToString();
 
@@ -988,7 +988,7 @@ namespace FileToMySQL
             TabItemSession selected = SelectedTabItemSession();
             if (selected != null)
             {
-                thisC_Click(((Grid)selected.Tab.Header).Children.OfType<CrossButton>().First(), e);
+                CloseSessionButton_Click(((Grid)selected.Tab.Header).Children.OfType<CrossButton>().First(), e);
             }
         }
 
@@ -998,7 +998,7 @@ namespace FileToMySQL
             TabItemSession selected = SelectedTabItemSession();
             if (selected != null)
             {
-                thisC2_Click(((Grid)selected.Tab.Header).Children.OfType<SaveButton>().First(), e);
+                SaveSessionButton_Click(((Grid)selected.Tab.Header).Children.OfType<SaveButton>().First(), e);
             }
         }
 

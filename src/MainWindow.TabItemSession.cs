@@ -32,8 +32,9 @@ namespace FileToMySQL
             }
 
             /// <summary>
-            /// Gives the header's close and save buttons the current Index, so thisC_Click and
-            /// thisC2_Click find this tab after another one is closed.
+            /// Gives the header's close and save buttons the current Index, so
+            /// CloseSessionButton_Click and SaveSessionButton_Click find this tab after another one
+            /// is closed.
             /// </summary>
             public void ReconfigureButtons()
             {

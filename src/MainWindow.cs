@@ -25,8 +25,8 @@ namespace FileToMySQL
         internal MenuItem menu_save;
         internal MenuItem menu_saveas;
         internal MenuItem menu_exit;
-        internal MenuItem about_option1;
-        internal MenuItem about_option2;
+        internal MenuItem menu_check_updates;
+        internal MenuItem menu_about;
         internal Grid grid_main;
         internal TabControl TabSession;
 
@@ -60,10 +60,10 @@ namespace FileToMySQL
             fileMenu.Items.Add(menu_exit);
 
             MenuItem helpMenu = new MenuItem { Header = "_Help" };
-            about_option1 = new MenuItem { Header = "Check for _Updates" };
-            about_option2 = new MenuItem { Header = "_About" };
-            helpMenu.Items.Add(about_option1);
-            helpMenu.Items.Add(about_option2);
+            menu_check_updates = new MenuItem { Header = "Check for _Updates" };
+            menu_about = new MenuItem { Header = "_About" };
+            helpMenu.Items.Add(menu_check_updates);
+            helpMenu.Items.Add(menu_about);
 
             Menu_Main.Items.Add(fileMenu);
             Menu_Main.Items.Add(helpMenu);
@@ -75,8 +75,8 @@ namespace FileToMySQL
             menu_saveas.Click += menu_saveas_Click;
             menu_exit.Click += (sender, e) => Close();
             // The address of the update XML is the UpdateXmlUrl setting in FileToMySQL.exe.config.
-            about_option1.Click += (sender, e) => AutoUpdater.Start(ConfigurationManager.AppSettings["UpdateXmlUrl"]);
-            about_option2.Click += (sender, e) => MessageBox.Show(this, "FileToMySQL\nVersion " + Assembly.GetExecutingAssembly().GetName().Version, "About FileToMySQL", MessageBoxButton.OK, MessageBoxImage.Information);
+            menu_check_updates.Click += (sender, e) => AutoUpdater.Start(ConfigurationManager.AppSettings["UpdateXmlUrl"]);
+            menu_about.Click += (sender, e) => MessageBox.Show(this, "FileToMySQL\nVersion " + Assembly.GetExecutingAssembly().GetName().Version, "About FileToMySQL", MessageBoxButton.OK, MessageBoxImage.Information);
 
             grid_main = new Grid();
             TabSession = new TabControl();
@@ -272,8 +272,8 @@ namespace FileToMySQL
                 return returnValue;
             }
         }
-        public static RoutedCommand Command1 = new RoutedCommand();
-        public static RoutedCommand Command2 = new RoutedCommand();
+        public static RoutedCommand ExitCommand = new RoutedCommand();
+        public static RoutedCommand NewSessionCommand = new RoutedCommand();
 
         private void handle_close_app_from_command(object sender, ExecutedRoutedEventArgs e)
         {
@@ -300,10 +300,10 @@ namespace FileToMySQL
             InitializeComponent();
             // InputGestureText on the menu items only displays the shortcut text. The real Ctrl+E
             // and Ctrl+N keys work only through these gestures and command bindings.
-            Command1.InputGestures.Add(new KeyGesture(Key.E, ModifierKeys.Control));
-            Command2.InputGestures.Add(new KeyGesture(Key.N, ModifierKeys.Control));
-            CommandBindings.Add(new CommandBinding(Command1, handle_close_app_from_command));
-            CommandBindings.Add(new CommandBinding(Command2, handle_new_session_from_command));
+            ExitCommand.InputGestures.Add(new KeyGesture(Key.E, ModifierKeys.Control));
+            NewSessionCommand.InputGestures.Add(new KeyGesture(Key.N, ModifierKeys.Control));
+            CommandBindings.Add(new CommandBinding(ExitCommand, handle_close_app_from_command));
+            CommandBindings.Add(new CommandBinding(NewSessionCommand, handle_new_session_from_command));
 
             // These relative URIs resolve against the application's own resources. The
             // dictionaries load when Source is set, so each .xaml file must be present in the

@@ -17,7 +17,7 @@ namespace FileToMySQL
 
         // Database connection group
         public TextBox txtServerName;
-        public CheckBox thisCheck;
+        public CheckBox ChkUseWindowsAuthentication;
         public TextBox txtUsername;
         public PasswordBox txtPassword;
         public Grid thisGrid3_0;
