@@ -91,13 +91,13 @@ namespace FileToMySQL
                             {
                                 if (a == 0)
                                 {
-                                    List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName xls)
+                                    List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName columnName)
                                     {
                                         // Header names are normalised before comparison by
                                         // trimming, removing line breaks and removing every space,
                                         // so " First Name " and "FirstName" count as the same
                                         // column.
-                                        return xls.NameCol == item.ItemArray[j].ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
+                                        return columnName.NameCol == item.ItemArray[j].ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
                                     });
 
                                     // A repeated header gets a numeric suffix one above the
@@ -175,9 +175,9 @@ namespace FileToMySQL
                                 {
                                     if (a == 0)
                                     {
-                                        List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName xls)
+                                        List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName columnName)
                                         {
-                                            return xls.NameCol == field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
+                                            return columnName.NameCol == field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
                                         });
 
                                         if (FoundCols.Count > 0)
@@ -269,9 +269,9 @@ namespace FileToMySQL
                                 {
                                     if (a == 0)
                                     {
-                                        List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName xls)
+                                        List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName columnName)
                                         {
-                                            return xls.NameCol == field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
+                                            return columnName.NameCol == field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
                                         });
 
                                         if (FoundCols.Count > 0)
@@ -692,13 +692,13 @@ namespace FileToMySQL
 
 
 
-                XmlAttribute UseMaxColSize_att = doc.CreateAttribute("MaxColumnLength");
-                UseMaxColSize_att.Value = CurrentSession.txtTableColumnWidth.Text;
-                dataTransfer_node.Attributes.Append(UseMaxColSize_att);
+                XmlAttribute maxColumnLength_att = doc.CreateAttribute("MaxColumnLength");
+                maxColumnLength_att.Value = CurrentSession.txtTableColumnWidth.Text;
+                dataTransfer_node.Attributes.Append(maxColumnLength_att);
 
-                XmlAttribute UseMaxSessions_att = doc.CreateAttribute("MaxSessions");
-                UseMaxSessions_att.Value = CurrentSession.txtMaxSimConnections.Text;
-                dataTransfer_node.Attributes.Append(UseMaxSessions_att);
+                XmlAttribute maxSessions_att = doc.CreateAttribute("MaxSessions");
+                maxSessions_att.Value = CurrentSession.txtMaxSimConnections.Text;
+                dataTransfer_node.Attributes.Append(maxSessions_att);
 
                 session_node.AppendChild(dataTransfer_node);
 
@@ -829,13 +829,13 @@ namespace FileToMySQL
             UseFileHeaderAsColumnNames_att.Value = this.CurrentSession.ChkUseFileHeaderAsColumnNames.IsChecked == true ? "1" : "0";
             dataTransfer_node.Attributes.Append(UseFileHeaderAsColumnNames_att);
 
-            XmlAttribute UseMaxColSize_att = doc.CreateAttribute("MaxColumnLength");
-            UseMaxColSize_att.Value = this.CurrentSession.txtTableColumnWidth.Text;
-            dataTransfer_node.Attributes.Append(UseMaxColSize_att);
+            XmlAttribute maxColumnLength_att = doc.CreateAttribute("MaxColumnLength");
+            maxColumnLength_att.Value = this.CurrentSession.txtTableColumnWidth.Text;
+            dataTransfer_node.Attributes.Append(maxColumnLength_att);
 
-            XmlAttribute UseMaxSessions_att = doc.CreateAttribute("MaxSessions");
-            UseMaxSessions_att.Value = this.CurrentSession.txtMaxSimConnections.Text;
-            dataTransfer_node.Attributes.Append(UseMaxSessions_att);
+            XmlAttribute maxSessions_att = doc.CreateAttribute("MaxSessions");
+            maxSessions_att.Value = this.CurrentSession.txtMaxSimConnections.Text;
+            dataTransfer_node.Attributes.Append(maxSessions_att);
 
             session_node.AppendChild(dataTransfer_node);
 
@@ -873,7 +873,7 @@ namespace FileToMySQL
             TabSession.SelectedIndex = newSelectedTabIndex;
 
             // If no tab has the index, CurrentSession stays whichever session was current before.
-            TabItemSession SelectedTabItemSession = theseTabs.Find(delegate (TabItemSession xl) { return xl.Index == TabSession.SelectedIndex; });
+            TabItemSession SelectedTabItemSession = theseTabs.Find(delegate (TabItemSession t) { return t.Index == TabSession.SelectedIndex; });
 
             if (SelectedTabItemSession != null)
             {

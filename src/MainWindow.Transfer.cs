@@ -176,7 +176,7 @@ namespace FileToMySQL
                 }
                 // Blocks this background thread, not the UI, until all insert threads have
                 // finished or stopped on abort.
-                ExecutingSession.eventHandler.WaitOne(); // Will block until the last thread sets it.
+                ExecutingSession.allThreadsDone.WaitOne(); // Will block until the last thread sets it.
 
                 // The abort flag and the insert threads' last error decide how the result is shown.
                 // When aborted or when a row failed, the generated SELECT is discarded and both
@@ -212,12 +212,12 @@ namespace FileToMySQL
                             new Action(() =>
                             {
                                 ExecutingSession.thisGrid11_0.Children.Remove(ExecutingSession.thisCMB14);
-                                Style CheckMarkERButtonStyle = CheckMarkTab[
+                                Style checkMarkStyle = CheckMarkTab[
                                  "CheckMarkButton"] as Style;
                                 ExecutingSession.thisCMB15 = new FileToMySQL.CheckMarkButton();
                                 ExecutingSession.thisCMB15.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                                 ExecutingSession.thisCMB15.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-                                ExecutingSession.thisCMB15.Style = CheckMarkERButtonStyle;
+                                ExecutingSession.thisCMB15.Style = checkMarkStyle;
                                 ExecutingSession.thisCMB15.Width = 15;
                                 ExecutingSession.thisCMB15.Height = 15;
                                 ExecutingSession.thisCMB15.IsEnabled = true;
@@ -236,12 +236,12 @@ namespace FileToMySQL
                             new Action(() =>
                             {
                                 ExecutingSession.thisGrid8_0.Children.Remove(ExecutingSession.thisCMB12);
-                                Style CheckMarkERButtonStyle = CheckMarkTab[
+                                Style checkMarkStyle = CheckMarkTab[
                                  "CheckMarkButton"] as Style;
                                 ExecutingSession.thisCMB13 = new FileToMySQL.CheckMarkButton();
                                 ExecutingSession.thisCMB13.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                                 ExecutingSession.thisCMB13.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-                                ExecutingSession.thisCMB13.Style = CheckMarkERButtonStyle;
+                                ExecutingSession.thisCMB13.Style = checkMarkStyle;
                                 ExecutingSession.thisCMB13.Width = 15;
                                 ExecutingSession.thisCMB13.Height = 15;
                                 ExecutingSession.thisCMB13.IsEnabled = true;
@@ -277,12 +277,12 @@ namespace FileToMySQL
                             new Action(() =>
                             {
                                 ExecutingSession.thisGrid11_0.Children.Remove(ExecutingSession.thisCMB15);
-                                Style ErrorCrossERButtonStyle = ErrorCrossTab[
+                                Style errorCrossStyle = ErrorCrossTab[
                                  "ErrorCrossButton"] as Style;
                                 ExecutingSession.thisCMB14 = new FileToMySQL.ErrorCrossButton();
                                 ExecutingSession.thisCMB14.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                                 ExecutingSession.thisCMB14.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-                                ExecutingSession.thisCMB14.Style = ErrorCrossERButtonStyle;
+                                ExecutingSession.thisCMB14.Style = errorCrossStyle;
                                 ExecutingSession.thisCMB14.Width = 15;
                                 ExecutingSession.thisCMB14.Height = 15;
                                 ExecutingSession.thisCMB14.IsEnabled = true;
@@ -309,12 +309,12 @@ namespace FileToMySQL
                             new Action(() =>
                             {
                                 ExecutingSession.thisGrid8_0.Children.Remove(ExecutingSession.thisCMB13);
-                                Style ErrorCrossERButtonStyle = ErrorCrossTab[
+                                Style errorCrossStyle = ErrorCrossTab[
                                  "ErrorCrossButton"] as Style;
                                 ExecutingSession.thisCMB12 = new FileToMySQL.ErrorCrossButton();
                                 ExecutingSession.thisCMB12.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                                 ExecutingSession.thisCMB12.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-                                ExecutingSession.thisCMB12.Style = ErrorCrossERButtonStyle;
+                                ExecutingSession.thisCMB12.Style = errorCrossStyle;
                                 ExecutingSession.thisCMB12.Width = 15;
                                 ExecutingSession.thisCMB12.Height = 15;
                                 ExecutingSession.thisCMB12.IsEnabled = true;
@@ -378,12 +378,12 @@ namespace FileToMySQL
                       // The stop button is replaced by a fresh play button wired to
                       // thisPlayBtn_Click, which allows a new run.
                       ExecutingSession.thisGrid7_2.Children.Remove(ExecutingSession.thisStopBtn);
-                      Style PlayERButtonStyle = PlayTab[
+                      Style playButtonStyle = PlayTab[
                           "PlayButton"] as Style;
                       ExecutingSession.thisPlayBtn = new FileToMySQL.PlayButton();
                       ExecutingSession.thisPlayBtn.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
                       ExecutingSession.thisPlayBtn.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-                      ExecutingSession.thisPlayBtn.Style = PlayERButtonStyle;
+                      ExecutingSession.thisPlayBtn.Style = playButtonStyle;
                       ExecutingSession.thisPlayBtn.Width = 45;
                       ExecutingSession.thisPlayBtn.Height = 45;
                       ExecutingSession.thisPlayBtn.IsEnabled = true;
@@ -437,7 +437,7 @@ namespace FileToMySQL
 
         void ProgressBarUpdaterWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            bool IsIntermediate = true;
+            bool isIndeterminate = true;
             do
             {
                 // On abort the updater shows "Aborting.." and exits at once instead of polling the
@@ -470,10 +470,10 @@ namespace FileToMySQL
                        // The flag is read on the UI thread together with the value update. The
                        // loop runs until the bar turns indeterminate, which happens after all
                        // threads finish or on abort.
-                       IsIntermediate = ExecutingSession.thisProgBar.IsIndeterminate;
+                       isIndeterminate = ExecutingSession.thisProgBar.IsIndeterminate;
                        ExecutingSession.thisProgBar.Value = ExecutingSession.m_NoOfRecordsAdded;
                    }));
-            } while (!IsIntermediate);
+            } while (!isIndeterminate);
         }
 
         /// <summary>
@@ -544,8 +544,8 @@ namespace FileToMySQL
                                 // Abort is checked before each row, so rows already inserted stay
                                 // in the table.
                                 if (ExecutingSession.m_abort) break;
-                                LogToDatabase(dbObjForThread, sInsertStr, values);
-                                // LogToDatabase throws when the row is not inserted, so only
+                                InsertRow(dbObjForThread, sInsertStr, values);
+                                // InsertRow throws when the row is not inserted, so only
                                 // inserted rows are counted.
                                 Interlocked.Increment(ref ExecutingSession.m_NoOfRecordsAdded);
                             }
@@ -570,7 +570,7 @@ namespace FileToMySQL
                 // fail. The thread that reaches zero signals the worker.
                 if (Interlocked.Decrement(ref ExecutingSession.m_NoOfThreadsNotYetCompleted) == 0)
                 {
-                    ExecutingSession.eventHandler.Set();
+                    ExecutingSession.allThreadsDone.Set();
                 }
                 if (dbObjForThread != null)
                 {
@@ -581,7 +581,7 @@ namespace FileToMySQL
             }
         }
 
-        public void LogToDatabase(DbTools objDb, string sInsertStr, string[] values)
+        public void InsertRow(DbTools objDb, string sInsertStr, string[] values)
         {
             string sQuery = "";
             try
@@ -614,7 +614,7 @@ namespace FileToMySQL
         }
 
         /// <summary>
-        /// Trims the white space around a cell's text. Quotes are left alone: LogToDatabase
+        /// Trims the white space around a cell's text. Quotes are left alone: InsertRow
         /// escapes every value itself.
         /// </summary>
         public string FormatSQLString(string value)

@@ -105,7 +105,7 @@ namespace FileToMySQL
         public int m_NoOfRecordsAdded;
         public int m_NoTotalRecordsToBeAdded;
         public string m_LastInsertError;
-        public AutoResetEvent eventHandler = new AutoResetEvent(false);
+        public AutoResetEvent allThreadsDone = new AutoResetEvent(false);
 
         public string SaveFilePath;
     }
