@@ -114,26 +114,24 @@ namespace FileToMySQL
 
 
                 List<string[]>[] threadData = null;
-                int m_nThreadCnt = GetOptionForMaxSimultaneousConnectionsFromExecutingSession;
+                int threadCount = GetOptionForMaxSimultaneousConnectionsFromExecutingSession;
                 // With no thread nothing would release the wait below.
-                if (m_nThreadCnt < 1) throw new Exception("Max Run Threads must be at least 1.");
+                if (threadCount < 1) throw new Exception("Max Run Threads must be at least 1.");
                 int resultNo = 0;
-                int m_nThreadCntAux = 0;
                 // The counter is set to the full thread count before any thread starts. Each
                 // thread decrements it when it finishes, and the one that brings it to zero
                 // releases the wait below.
-                ExecutingSession.m_NoOfThreadsNotYetCompleted = m_nThreadCnt;
+                ExecutingSession.m_NoOfThreadsNotYetCompleted = threadCount;
                 ExecutingSession.m_NoOfRecordsAdded = 0;
                 ExecutingSession.m_LastInsertError = null;
                 ExecutingSession.m_NoTotalRecordsToBeAdded = rows.Count;
-                m_nThreadCntAux = m_nThreadCnt;
                 // Rows are split evenly across threads, and the remainder goes to the first
                 // threads. Example: 10 rows and 3 threads give resultNo 3 and numberMod 1, so the
                 // threads get 4, 3 and 3 rows.
-                resultNo = (int)Math.Floor((float)rows.Count / (float)m_nThreadCntAux);
-                int numberMod = (int)((float)rows.Count % (float)m_nThreadCntAux);
+                resultNo = rows.Count / threadCount;
+                int numberMod = rows.Count % threadCount;
                 threadData = DealRecords(rows.ToArray(), resultNo, numberMod,
-                  m_nThreadCntAux);
+                  threadCount);
 
                 // UI elements belong to the dispatcher thread, so every change from this worker
                 // goes through Invoke.
@@ -158,7 +156,7 @@ namespace FileToMySQL
                 ExecutingSession.ProgressBarUpdaterWorker.DoWork += ProgressBarUpdaterWorker_DoWork;
                 ExecutingSession.ProgressBarUpdaterWorker.RunWorkerAsync();
 
-                for (int i = 0; i < m_nThreadCntAux; i++)
+                for (int i = 0; i < threadCount; i++)
                 {
                     Thread t = new Thread(new ParameterizedThreadStart(Thread_Process));
                     if (i <= threadData.Length - 1)
@@ -214,9 +212,9 @@ namespace FileToMySQL
                                 ExecutingSession.thisGrid11_0.Children.Remove(ExecutingSession.thisCMB14);
                                 Style checkMarkStyle = CheckMarkTab[
                                  "CheckMarkButton"] as Style;
-                                ExecutingSession.thisCMB15 = new FileToMySQL.CheckMarkButton();
-                                ExecutingSession.thisCMB15.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                                ExecutingSession.thisCMB15.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB15 = new CheckMarkButton();
+                                ExecutingSession.thisCMB15.HorizontalAlignment = HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB15.VerticalAlignment = VerticalAlignment.Center;
                                 ExecutingSession.thisCMB15.Style = checkMarkStyle;
                                 ExecutingSession.thisCMB15.Width = 15;
                                 ExecutingSession.thisCMB15.Height = 15;
@@ -238,9 +236,9 @@ namespace FileToMySQL
                                 ExecutingSession.thisGrid8_0.Children.Remove(ExecutingSession.thisCMB12);
                                 Style checkMarkStyle = CheckMarkTab[
                                  "CheckMarkButton"] as Style;
-                                ExecutingSession.thisCMB13 = new FileToMySQL.CheckMarkButton();
-                                ExecutingSession.thisCMB13.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                                ExecutingSession.thisCMB13.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB13 = new CheckMarkButton();
+                                ExecutingSession.thisCMB13.HorizontalAlignment = HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB13.VerticalAlignment = VerticalAlignment.Center;
                                 ExecutingSession.thisCMB13.Style = checkMarkStyle;
                                 ExecutingSession.thisCMB13.Width = 15;
                                 ExecutingSession.thisCMB13.Height = 15;
@@ -279,9 +277,9 @@ namespace FileToMySQL
                                 ExecutingSession.thisGrid11_0.Children.Remove(ExecutingSession.thisCMB15);
                                 Style errorCrossStyle = ErrorCrossTab[
                                  "ErrorCrossButton"] as Style;
-                                ExecutingSession.thisCMB14 = new FileToMySQL.ErrorCrossButton();
-                                ExecutingSession.thisCMB14.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                                ExecutingSession.thisCMB14.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB14 = new ErrorCrossButton();
+                                ExecutingSession.thisCMB14.HorizontalAlignment = HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB14.VerticalAlignment = VerticalAlignment.Center;
                                 ExecutingSession.thisCMB14.Style = errorCrossStyle;
                                 ExecutingSession.thisCMB14.Width = 15;
                                 ExecutingSession.thisCMB14.Height = 15;
@@ -311,9 +309,9 @@ namespace FileToMySQL
                                 ExecutingSession.thisGrid8_0.Children.Remove(ExecutingSession.thisCMB13);
                                 Style errorCrossStyle = ErrorCrossTab[
                                  "ErrorCrossButton"] as Style;
-                                ExecutingSession.thisCMB12 = new FileToMySQL.ErrorCrossButton();
-                                ExecutingSession.thisCMB12.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-                                ExecutingSession.thisCMB12.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                                ExecutingSession.thisCMB12 = new ErrorCrossButton();
+                                ExecutingSession.thisCMB12.HorizontalAlignment = HorizontalAlignment.Left;
+                                ExecutingSession.thisCMB12.VerticalAlignment = VerticalAlignment.Center;
                                 ExecutingSession.thisCMB12.Style = errorCrossStyle;
                                 ExecutingSession.thisCMB12.Width = 15;
                                 ExecutingSession.thisCMB12.Height = 15;
@@ -343,7 +341,7 @@ namespace FileToMySQL
                 this.Dispatcher.Invoke(DispatcherPriority.Normal,
                   new Action(() =>
                   {
-                      MessageBoxResult result = System.Windows.MessageBox.Show(this, ex.Message,
+                      MessageBox.Show(this, ex.Message,
                      "SQL Error", MessageBoxButton.OK,
                     MessageBoxImage.Error);
 
@@ -380,14 +378,14 @@ namespace FileToMySQL
                       ExecutingSession.thisGrid7_2.Children.Remove(ExecutingSession.thisStopBtn);
                       Style playButtonStyle = PlayTab[
                           "PlayButton"] as Style;
-                      ExecutingSession.thisPlayBtn = new FileToMySQL.PlayButton();
-                      ExecutingSession.thisPlayBtn.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-                      ExecutingSession.thisPlayBtn.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+                      ExecutingSession.thisPlayBtn = new PlayButton();
+                      ExecutingSession.thisPlayBtn.HorizontalAlignment = HorizontalAlignment.Center;
+                      ExecutingSession.thisPlayBtn.VerticalAlignment = VerticalAlignment.Center;
                       ExecutingSession.thisPlayBtn.Style = playButtonStyle;
                       ExecutingSession.thisPlayBtn.Width = 45;
                       ExecutingSession.thisPlayBtn.Height = 45;
                       ExecutingSession.thisPlayBtn.IsEnabled = true;
-                      ExecutingSession.thisPlayBtn.Click += new System.Windows.RoutedEventHandler(thisPlayBtn_Click);
+                      ExecutingSession.thisPlayBtn.Click += thisPlayBtn_Click;
                       Grid.SetRow(ExecutingSession.thisPlayBtn, 0);
                       Grid.SetColumn(ExecutingSession.thisPlayBtn, 1);
                       ExecutingSession.thisGrid7_2.Children.Add(ExecutingSession.thisPlayBtn);
@@ -417,9 +415,9 @@ namespace FileToMySQL
             ExecutingSession.DBName = ExecutingSession.CmbDataBasesAvail.Text;
 
             ExecutingSession.thisGrid7_2.Children.Remove(ExecutingSession.thisPlayBtn);
-            ExecutingSession.thisStopBtn = new FileToMySQL.StopButton();
-            ExecutingSession.thisStopBtn.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-            ExecutingSession.thisStopBtn.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+            ExecutingSession.thisStopBtn = new StopButton();
+            ExecutingSession.thisStopBtn.HorizontalAlignment = HorizontalAlignment.Center;
+            ExecutingSession.thisStopBtn.VerticalAlignment = VerticalAlignment.Center;
             ExecutingSession.thisStopBtn.Style = StopTab["StopButton"] as Style;
             ExecutingSession.thisStopBtn.Width = 45;
             ExecutingSession.thisStopBtn.Height = 45;
@@ -477,14 +475,14 @@ namespace FileToMySQL
         }
 
         /// <summary>
-        /// Splits the rows into m_nThreadCntAux consecutive lists, the k-th holding nPerThread rows
+        /// Splits the rows into threadCount consecutive lists, the k-th holding nPerThread rows
         /// plus one if k &lt; nMod.
         /// </summary>
-        public List<string[]>[] DealRecords(string[][] preProcessedResultSet, int nPerThread, int nMod, int m_nThreadCntAux)
+        public List<string[]>[] DealRecords(string[][] preProcessedResultSet, int nPerThread, int nMod, int threadCount)
         {
             List<string[]>[] data = null;
             List<int> ModdedList = new List<int>();
-            for (int i = 0; i < m_nThreadCntAux; ++i)
+            for (int i = 0; i < threadCount; ++i)
             {
                 // The first nMod slots take one extra row, so the slices together cover every row
                 // exactly once, in file order.
@@ -495,8 +493,8 @@ namespace FileToMySQL
             try
             {
                 resultLength = preProcessedResultSet.Length;
-                data = new List<string[]>[m_nThreadCntAux];
-                for (int k = 0; k < m_nThreadCntAux; k++)
+                data = new List<string[]>[threadCount];
+                for (int k = 0; k < threadCount; k++)
                 {
                     List<string[]> td = new List<string[]>();
 
