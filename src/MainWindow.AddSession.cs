@@ -65,11 +65,10 @@ namespace FileToMySQL
             thisGrd.Children.Add(thisLbl);
             Grid.SetRow(thisLbl, 0);
             Grid.SetColumn(thisLbl, 0);
-            var resourceKey = "CrossButton";
             // The as cast yields null when the entry is not a Style, and the button then uses its
             // default look. The same pattern is used for the SaveButton, ErrorCrossButton and
             // PlayButton styles.
-            Style style = CloseTab[resourceKey] as Style;
+            Style style = CloseTab["CrossButton"] as Style;
             CrossButton cb = new CrossButton { Style = style};
             cb.Width = 15;
             cb.Height = 15;
@@ -86,8 +85,7 @@ namespace FileToMySQL
             thisGrd.Children.Add(cb);
             Grid.SetRow(cb, 0);
             Grid.SetColumn(cb, 2);
-            var resourceKey2 = "SaveButton";
-            Style style2 = SaveTab[resourceKey2] as Style;
+            Style style2 = SaveTab["SaveButton"] as Style;
             SaveButton sb = new SaveButton { Style = style2 };
             sb.Width = 17;
             sb.Height = 17;
@@ -239,10 +237,10 @@ namespace FileToMySQL
                 // here during restore. That happens before UseWindowsAuthentication is assigned on
                 // the next line. Only the exact string "1"
                 // counts as true; "0", "true" or any other value gives false.
-                thisSession.ChkUseWindowsAuthentication.IsChecked = (dbConnectionNode.Attributes.GetNamedItem("UsesWindowsAuthentication", dbConnectionNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.ChkUseWindowsAuthentication.IsChecked = dbConnectionNode.Attributes.GetNamedItem("UsesWindowsAuthentication", dbConnectionNode.OwnerDocument.BaseURI).Value == "1";
                 // The flag is set directly as well as through the checkbox. Its final value comes
                 // from the attribute, not from whatever the Checked handler did.
-                thisSession.UseWindowsAuthentication = (dbConnectionNode.Attributes.GetNamedItem("UsesWindowsAuthentication", dbConnectionNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.UseWindowsAuthentication = dbConnectionNode.Attributes.GetNamedItem("UsesWindowsAuthentication", dbConnectionNode.OwnerDocument.BaseURI).Value == "1";
                 // Username and password are stored as ciphertext in the saved settings and
                 // decrypted before display. A stored value that does not decrypt fails here, and
                 // the rest of the tab is never built.
@@ -341,8 +339,7 @@ namespace FileToMySQL
             Grid.SetColumn(thisSession.lblConnectionStatusResult, 1);
             thisSession.thisGrid3_0.Children.Add(thisSession.lblConnectionStatusResult);
 
-            resourceKey = "ErrorCrossButton";
-            Style style3_0_1 = ErrorCrossTab[resourceKey] as Style;
+            Style style3_0_1 = ErrorCrossTab["ErrorCrossButton"] as Style;
             thisSession.thisCMB1 = new ErrorCrossButton();
             thisSession.thisCMB1.HorizontalAlignment = HorizontalAlignment.Left;
             thisSession.thisCMB1.VerticalAlignment = VerticalAlignment.Center;
@@ -372,8 +369,7 @@ namespace FileToMySQL
             Grid.SetRow(thisSession.lblConnectionTestResult, 1);
             Grid.SetColumn(thisSession.lblConnectionTestResult, 1);
 
-            var resourceKey3_0_2 = "ErrorCrossButton";
-            Style style3_0_2 = ErrorCrossTab[resourceKey3_0_2] as Style;
+            Style style3_0_2 = ErrorCrossTab["ErrorCrossButton"] as Style;
             thisSession.thisCMB3 = new ErrorCrossButton();
             thisSession.thisCMB3.HorizontalAlignment = HorizontalAlignment.Left;
             thisSession.thisCMB3.VerticalAlignment = VerticalAlignment.Center;
@@ -617,8 +613,7 @@ namespace FileToMySQL
             Grid.SetColumn(thisSession.lblFileConnectionResult, 1);
             thisSession.thisGrid6_0.Children.Add(thisSession.lblFileConnectionResult);
 
-            resourceKey = "ErrorCrossButton";
-            Style style6_0_1 = ErrorCrossTab[resourceKey] as Style;
+            Style style6_0_1 = ErrorCrossTab["ErrorCrossButton"] as Style;
             thisSession.thisCMB06 = new ErrorCrossButton();
             thisSession.thisCMB06.HorizontalAlignment = HorizontalAlignment.Left;
             thisSession.thisCMB06.VerticalAlignment = VerticalAlignment.Center;
@@ -645,8 +640,6 @@ namespace FileToMySQL
             Grid.SetRow(thisSession.lblFileConnectionTestResult, 1);
             Grid.SetColumn(thisSession.lblFileConnectionTestResult, 1);
 
-            var resourceKey6_0_2 = "ErrorCrossButton";
-            Style style6_0_2 = ErrorCrossTab[resourceKey6_0_2] as Style;
             thisSession.thisCMB08 = new ErrorCrossButton();
             thisSession.thisCMB08.HorizontalAlignment = HorizontalAlignment.Left;
             thisSession.thisCMB08.VerticalAlignment = VerticalAlignment.Center;
@@ -1070,17 +1063,17 @@ namespace FileToMySQL
                 // Only "1" enables each of these options. Any other stored value, including
                 // "true", turns it off. That overrides the defaults of checked for recreate and
                 // for quotes.
-                thisSession.RecreateTableIfExists.IsChecked = (dataTransferNode.Attributes.GetNamedItem("recreateIfExists", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
-                thisSession.thisHasFieldsEnclosedInQuotes.IsChecked = (dataTransferNode.Attributes.GetNamedItem("hasFieldsEnclosedInQuotes", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.RecreateTableIfExists.IsChecked = dataTransferNode.Attributes.GetNamedItem("recreateIfExists", dataTransferNode.OwnerDocument.BaseURI).Value == "1";
+                thisSession.thisHasFieldsEnclosedInQuotes.IsChecked = dataTransferNode.Attributes.GetNamedItem("hasFieldsEnclosedInQuotes", dataTransferNode.OwnerDocument.BaseURI).Value == "1";
                 // The delimiter is restored as raw text. A saved empty string replaces the ","
                 // default.
                 thisSession.txtDelimiter.Text = dataTransferNode.Attributes.GetNamedItem("delimiter", dataTransferNode.OwnerDocument.BaseURI).Value;
                 // Both header options are restored independently. Setting IsChecked does not raise
                 // Click, so MutuallyExclusiveHeaderOption_Click does not run here, and a saved
                 // file can leave both boxes checked or both unchecked.
-                thisSession.ChkUsePrefixAsColumnNames.IsChecked = (dataTransferNode.Attributes.GetNamedItem("UsePrefixAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.ChkUsePrefixAsColumnNames.IsChecked = dataTransferNode.Attributes.GetNamedItem("UsePrefixAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value == "1";
                 thisSession.txtColumnPrefix.Text = dataTransferNode.Attributes.GetNamedItem("PrefixAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value;
-                thisSession.ChkUseFileHeaderAsColumnNames.IsChecked = (dataTransferNode.Attributes.GetNamedItem("UseFileHeaderAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value == "1") ? true : false;
+                thisSession.ChkUseFileHeaderAsColumnNames.IsChecked = dataTransferNode.Attributes.GetNamedItem("UseFileHeaderAsColumnNames", dataTransferNode.OwnerDocument.BaseURI).Value == "1";
                 // Column width and thread count are kept as text and restored as text, with no
                 // check here that they parse as numbers. The defaults are "250" and "50".
                 thisSession.txtTableColumnWidth.Text = dataTransferNode.Attributes.GetNamedItem("MaxColumnLength", dataTransferNode.OwnerDocument.BaseURI).Value;
@@ -1120,8 +1113,7 @@ namespace FileToMySQL
 
             // The play button's click handler starts the transfer for this session. Its style
             // comes from PlayTab, in the same way as the other button styles.
-            var resourceKey7_2 = "PlayButton";
-            Style style7_2_2 = PlayTab[resourceKey7_2] as Style;
+            Style style7_2_2 = PlayTab["PlayButton"] as Style;
             thisSession.thisPlayBtn = new PlayButton();
             thisSession.thisPlayBtn.HorizontalAlignment = HorizontalAlignment.Center;
             thisSession.thisPlayBtn.VerticalAlignment = VerticalAlignment.Center;
@@ -1196,8 +1188,7 @@ namespace FileToMySQL
             Grid.SetColumn(thisSession.lblDatabaseConnectionResult, 1);
             thisSession.thisGrid8_0.Children.Add(thisSession.lblDatabaseConnectionResult);
 
-            resourceKey = "ErrorCrossButton";
-            Style style8_0_1 = ErrorCrossTab[resourceKey] as Style;
+            Style style8_0_1 = ErrorCrossTab["ErrorCrossButton"] as Style;
             thisSession.thisCMB10 = new ErrorCrossButton();
             thisSession.thisCMB10.HorizontalAlignment = HorizontalAlignment.Left;
             thisSession.thisCMB10.VerticalAlignment = VerticalAlignment.Center;
@@ -1224,8 +1215,6 @@ namespace FileToMySQL
             Grid.SetRow(thisSession.lblDataTransferResult, 1);
             Grid.SetColumn(thisSession.lblDataTransferResult, 1);
 
-            var resourceKey8_0_2 = "ErrorCrossButton";
-            Style style8_0_2 = ErrorCrossTab[resourceKey8_0_2] as Style;
             thisSession.thisCMB12 = new ErrorCrossButton();
             thisSession.thisCMB12.HorizontalAlignment = HorizontalAlignment.Left;
             thisSession.thisCMB12.VerticalAlignment = VerticalAlignment.Center;
@@ -1457,8 +1446,7 @@ namespace FileToMySQL
             Grid.SetColumn(thisSession.lblQueryStatusResult, 1);
             thisSession.thisGrid11_0.Children.Add(thisSession.lblQueryStatusResult);
 
-            var resourceKey11_0_1 = "ErrorCrossButton";
-            Style style11_0_1 = ErrorCrossTab[resourceKey11_0_1] as Style;
+            Style style11_0_1 = ErrorCrossTab["ErrorCrossButton"] as Style;
             thisSession.thisCMB14 = new ErrorCrossButton();
             thisSession.thisCMB14.HorizontalAlignment = HorizontalAlignment.Left;
             thisSession.thisCMB14.VerticalAlignment = VerticalAlignment.Center;

@@ -75,7 +75,7 @@ namespace FileToMySQL
         {
             DataTransfer.DbTools tmpDbTools = new DataTransfer.DbTools();
             // Dispatcher.Invoke blocks until the UI thread has run the copy, so strServerName
-            // holds the current text before line 81 reads it.
+            // holds the current text before it is read below.
             CurrentSession.txtServerName.Dispatcher.Invoke(() => { CurrentSession.strServerName = CurrentSession.txtServerName.Text; });
             CurrentSession.txtUsername.Dispatcher.Invoke(() => { CurrentSession.strUsername = CurrentSession.txtUsername.Text; });
             CurrentSession.txtPassword.Dispatcher.Invoke(() => { CurrentSession.strPassword = CurrentSession.txtPassword.Password; });
@@ -88,7 +88,6 @@ namespace FileToMySQL
             string strMaximumPoolSize = "600";
             string strConnectionTimeout = "5";
             string strConn = "SERVER=" + strServer + ";User Id=" + strUser + ";Password=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
-            strConn = "SERVER=" + strServer + ";User Id=" + strUser + ";Password=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
             // With Windows authentication the string carries no user or password, so whatever is
             // in those fields is ignored. An example result is "Integrated
             // Security=true;SERVER=host;Max Pool Size=600;Connect Timeout=5".
@@ -152,7 +151,7 @@ namespace FileToMySQL
                 // waits until the user closes it, so the worker finishes only after that.
                 this.Dispatcher.Invoke(() =>
                 {
-                    MessageBoxResult result = MessageBox.Show(this, "Connection Test Successful!", "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(this, "Connection Test Successful!", "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 });
             }
             else
@@ -188,7 +187,7 @@ namespace FileToMySQL
                 // label changes to "Failure" only after the dialog is closed.
                 this.Dispatcher.Invoke(() =>
                 {
-                    MessageBoxResult result = MessageBox.Show(this, tmpDbTools.ConnectionLastError, "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(this, tmpDbTools.ConnectionLastError, "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Error);
                 });
                 CurrentSession.lblConnectionTestResult.Dispatcher.Invoke(() => { CurrentSession.lblConnectionTestResult.Content = "Failure"; });
             }
@@ -228,7 +227,6 @@ namespace FileToMySQL
             string strMaximumPoolSize = "600";
             string strConnectionTimeout = "5";
             string strConn = "SERVER=" + strServer + ";UID=" + strUser + ";PWD=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
-            strConn = "SERVER=" + strServer + ";UID=" + strUser + ";PWD=" + strPass + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
             if (CurrentSession.UseWindowsAuthentication)
             {
                 strConn = "Integrated Security=true;SERVER=" + strServer + ";Max Pool Size=" + strMaximumPoolSize + ";Connect Timeout=" + strConnectionTimeout;
@@ -296,7 +294,7 @@ namespace FileToMySQL
                 CurrentSession.lblDataBaseCurrentAction.Dispatcher.Invoke(() => { CurrentSession.lblDataBaseCurrentAction.Content = ""; });
                 this.Dispatcher.Invoke(() =>
                 {
-                    MessageBoxResult result = MessageBox.Show(this, CurrentSession.thisDBTools.ConnectionLastError, "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(this, CurrentSession.thisDBTools.ConnectionLastError, "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Error);
                 });
                 CurrentSession.lblConnectionStatusResult.Dispatcher.Invoke(() => { CurrentSession.lblConnectionStatusResult.Content = "Not Connected"; });
             }
@@ -464,7 +462,7 @@ namespace FileToMySQL
             // file.
             if (CurrentSession.IsFileOpen)
             {
-                MessageBoxResult result = MessageBox.Show(this, "A file has already been selected.\nRemove the current file selected and try again.", "File Connection Error", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(this, "A file has already been selected.\nRemove the current file selected and try again.", "File Connection Error", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
 
@@ -490,7 +488,7 @@ namespace FileToMySQL
 
                     if (!canContinue)
                     {
-                        MessageBoxResult result = MessageBox.Show(this, "The file extension (" + fileExtension + ") is not currently supported", "File Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        MessageBox.Show(this, "The file extension (" + fileExtension + ") is not currently supported", "File Connection Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         return;
                     }
 
@@ -501,22 +499,19 @@ namespace FileToMySQL
         }
         private void txtFileNameValue_MouseLeave(object sender, MouseEventArgs e)
         {
-            // The cast assumes thisPopUp holds a Popup, which addFile sets before it wires up
-            // these handlers.
-            System.Windows.Controls.Primitives.Popup thisPopUp = (System.Windows.Controls.Primitives.Popup)CurrentSession.thisPopUp;
-            thisPopUp.IsOpen = false;
+            // addFile sets thisPopUp before it wires up these handlers.
+            CurrentSession.thisPopUp.IsOpen = false;
         }
         private void txtFileNameValue_MouseEnter(object sender, MouseEventArgs e)
         {
-            System.Windows.Controls.Primitives.Popup thisPopUp = (System.Windows.Controls.Primitives.Popup)CurrentSession.thisPopUp;
-            thisPopUp.IsOpen = true;
+            CurrentSession.thisPopUp.IsOpen = true;
         }
 
         private void selectFile_Click(object sender, RoutedEventArgs e)
         {
             if (CurrentSession.IsFileOpen)
             {
-                MessageBoxResult msgResult = MessageBox.Show(this, "A file has already been selected.\nRemove the current file selected and try again.", "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBox.Show(this, "A file has already been selected.\nRemove the current file selected and try again.", "Connection Test Result", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
 

@@ -177,21 +177,21 @@ namespace FileToMySQL
                                     {
                                         List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName columnName)
                                         {
-                                            return columnName.NameCol == field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
+                                            return columnName.NameCol == field.Trim().Replace(Environment.NewLine, "").Replace(" ", "");
                                         });
 
                                         if (FoundCols.Count > 0)
                                         {
                                             int maxCol = FoundCols.Max(x => x.IdxCol);
                                             maxCol++;
-                                            columnNames.Add(new ColumnName(field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", ""), maxCol));
-                                            columns[i] = field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "") + maxCol.ToString();
+                                            columnNames.Add(new ColumnName(field.Trim().Replace(Environment.NewLine, "").Replace(" ", ""), maxCol));
+                                            columns[i] = field.Trim().Replace(Environment.NewLine, "").Replace(" ", "") + maxCol.ToString();
                                             i++;
                                         }
                                         else
                                         {
-                                            columnNames.Add(new ColumnName(field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", ""), 0));
-                                            columns[i] = field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
+                                            columnNames.Add(new ColumnName(field.Trim().Replace(Environment.NewLine, "").Replace(" ", ""), 0));
+                                            columns[i] = field.Trim().Replace(Environment.NewLine, "").Replace(" ", "");
                                             i++;
                                         }
                                     }
@@ -202,7 +202,7 @@ namespace FileToMySQL
                                         // null.
                                         if (i < columns.Length)
                                         {
-                                            thisRow[i] = this.FormatSQLString(field.ToString()); // Start populating the File Data
+                                            thisRow[i] = this.FormatSQLString(field); // Start populating the File Data
                                             i++;
                                         }
 
@@ -271,21 +271,21 @@ namespace FileToMySQL
                                     {
                                         List<ColumnName> FoundCols = columnNames.FindAll(delegate (ColumnName columnName)
                                         {
-                                            return columnName.NameCol == field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
+                                            return columnName.NameCol == field.Trim().Replace(Environment.NewLine, "").Replace(" ", "");
                                         });
 
                                         if (FoundCols.Count > 0)
                                         {
                                             int maxCol = FoundCols.Max(x => x.IdxCol);
                                             maxCol++;
-                                            columnNames.Add(new ColumnName(field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", ""), maxCol));
-                                            columns[i] = field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "") + maxCol.ToString();
+                                            columnNames.Add(new ColumnName(field.Trim().Replace(Environment.NewLine, "").Replace(" ", ""), maxCol));
+                                            columns[i] = field.Trim().Replace(Environment.NewLine, "").Replace(" ", "") + maxCol.ToString();
                                             i++;
                                         }
                                         else
                                         {
-                                            columnNames.Add(new ColumnName(field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", ""), 0));
-                                            columns[i] = field.ToString().Trim().Replace(Environment.NewLine, "").Replace(" ", "");
+                                            columnNames.Add(new ColumnName(field.Trim().Replace(Environment.NewLine, "").Replace(" ", ""), 0));
+                                            columns[i] = field.Trim().Replace(Environment.NewLine, "").Replace(" ", "");
                                             i++;
                                         }
                                     }
@@ -295,7 +295,7 @@ namespace FileToMySQL
                                         // well, and short rows keep null tails.
                                         if (i < columns.Length)
                                         {
-                                            thisRow[i] = this.FormatSQLString(field.ToString()); // Start populating the File Data
+                                            thisRow[i] = this.FormatSQLString(field); // Start populating the File Data
                                             i++;
                                         }
 
@@ -438,7 +438,7 @@ namespace FileToMySQL
                                         // row, just as in header mode.
                                         if (i < columns.Length)
                                         {
-                                            thisRow[i] = this.FormatSQLString(field.ToString()); // Start populating the File Data
+                                            thisRow[i] = this.FormatSQLString(field); // Start populating the File Data
                                             i++;
                                         }
                                     }
@@ -505,7 +505,7 @@ namespace FileToMySQL
                                     {
                                         if (i < columns.Length)
                                         {
-                                            thisRow[i] = this.FormatSQLString(field.ToString()); // Start populating the File Data
+                                            thisRow[i] = this.FormatSQLString(field); // Start populating the File Data
                                             i++;
                                         }
 
@@ -540,8 +540,7 @@ namespace FileToMySQL
 
             // The result pairs the names with the rows. A caller must allow for the columns array
             // being null.
-            Tuple<String[], List<String[]>> retVal = new Tuple<string[], List<string[]>>(columns, FileData);
-            return retVal;
+            return new Tuple<string[], List<string[]>>(columns, FileData);
         }
 
         #endregion
@@ -630,7 +629,7 @@ namespace FileToMySQL
                 XmlAttribute winAuth_att = doc.CreateAttribute("UsesWindowsAuthentication");
                 // Boolean settings are written as "1" or "0" so that loading can compare them as
                 // plain strings.
-                winAuth_att.Value = CurrentSession.UseWindowsAuthentication == true ? "1" : "0";
+                winAuth_att.Value = CurrentSession.UseWindowsAuthentication ? "1" : "0";
                 DBConnSession_node.Attributes.Append(winAuth_att);
 
                 XmlAttribute username_att = doc.CreateAttribute("Username");
@@ -772,7 +771,7 @@ namespace FileToMySQL
             DBConnSession_node.Attributes.Append(serverName_att);
 
             XmlAttribute winAuth_att = doc.CreateAttribute("UsesWindowsAuthentication");
-            winAuth_att.Value = CurrentSession.UseWindowsAuthentication == true ? "1" : "0";
+            winAuth_att.Value = CurrentSession.UseWindowsAuthentication ? "1" : "0";
             DBConnSession_node.Attributes.Append(winAuth_att);
 
             XmlAttribute username_att = doc.CreateAttribute("Username");

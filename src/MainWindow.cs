@@ -322,7 +322,7 @@ namespace FileToMySQL
             // This registers the window with TabItemSession before any session exists. The first
             // session is created only later, when ContentRendered fires.
             MainWindow.TabItemSession.setMainWindow(this);
-            DataTransfer.PropertiesManager manager = new DataTransfer.PropertiesManager();
+            new DataTransfer.PropertiesManager();
         }
 
         private void Activate_App()
