@@ -367,15 +367,15 @@ namespace FileToMySQL
             CurrentSession.thisFileGrid = new Grid();
             CurrentSession.thisFileGrid.HorizontalAlignment = HorizontalAlignment.Stretch;
             CurrentSession.thisFileGrid.VerticalAlignment = VerticalAlignment.Center;
-            var thisFileCCnf0 = new ColumnDefinition();
-            var thisFileCCnf1 = new ColumnDefinition();
-            var thisFileCCnf2 = new ColumnDefinition();
-            thisFileCCnf0.Width = new GridLength(55, GridUnitType.Pixel);
-            thisFileCCnf1.Width = new GridLength(1, GridUnitType.Star);
-            thisFileCCnf2.Width = new GridLength(20, GridUnitType.Pixel);
-            CurrentSession.thisFileGrid.ColumnDefinitions.Add(thisFileCCnf0);
-            CurrentSession.thisFileGrid.ColumnDefinitions.Add(thisFileCCnf1);
-            CurrentSession.thisFileGrid.ColumnDefinitions.Add(thisFileCCnf2);
+            var iconColumn = new ColumnDefinition();
+            var detailsColumn = new ColumnDefinition();
+            var removeButtonColumn = new ColumnDefinition();
+            iconColumn.Width = new GridLength(55, GridUnitType.Pixel);
+            detailsColumn.Width = new GridLength(1, GridUnitType.Star);
+            removeButtonColumn.Width = new GridLength(20, GridUnitType.Pixel);
+            CurrentSession.thisFileGrid.ColumnDefinitions.Add(iconColumn);
+            CurrentSession.thisFileGrid.ColumnDefinitions.Add(detailsColumn);
+            CurrentSession.thisFileGrid.ColumnDefinitions.Add(removeButtonColumn);
 
             Image thisFileImage = new Image() { Source = new BitmapImage(new Uri("pack://application:,,,/Resources/file.gif")), Width = 50, Height = 50 };
             CurrentSession.thisFileGrid.Children.Add(thisFileImage);
@@ -385,21 +385,21 @@ namespace FileToMySQL
             CurrentSession.thisFileDetailsGrid = new Grid();
             CurrentSession.thisFileDetailsGrid.HorizontalAlignment = HorizontalAlignment.Left;
             CurrentSession.thisFileDetailsGrid.VerticalAlignment = VerticalAlignment.Center;
-            var thisFileDetailsCCnf0 = new ColumnDefinition();
-            var thisFileDetailsCCnf1 = new ColumnDefinition();
-            thisFileDetailsCCnf0.Width = new GridLength(80, GridUnitType.Pixel);
-            thisFileDetailsCCnf1.Width = new GridLength(1, GridUnitType.Star);
-            CurrentSession.thisFileDetailsGrid.ColumnDefinitions.Add(thisFileDetailsCCnf0);
-            CurrentSession.thisFileDetailsGrid.ColumnDefinitions.Add(thisFileDetailsCCnf1);
+            var labelColumn = new ColumnDefinition();
+            var valueColumn = new ColumnDefinition();
+            labelColumn.Width = new GridLength(80, GridUnitType.Pixel);
+            valueColumn.Width = new GridLength(1, GridUnitType.Star);
+            CurrentSession.thisFileDetailsGrid.ColumnDefinitions.Add(labelColumn);
+            CurrentSession.thisFileDetailsGrid.ColumnDefinitions.Add(valueColumn);
 
-            var thisFileDetailsCnf0 = new RowDefinition();
-            var thisFileDetailsCnf1 = new RowDefinition();
+            var nameRow = new RowDefinition();
+            var typeRow = new RowDefinition();
             // Two fixed rows 25 px high hold the name and the type, each with a label in the 80 px
             // column and its value in the star column.
-            thisFileDetailsCnf0.Height = new GridLength(25, GridUnitType.Pixel);
-            thisFileDetailsCnf1.Height = new GridLength(25, GridUnitType.Pixel);
-            CurrentSession.thisFileDetailsGrid.RowDefinitions.Add(thisFileDetailsCnf0);
-            CurrentSession.thisFileDetailsGrid.RowDefinitions.Add(thisFileDetailsCnf1);
+            nameRow.Height = new GridLength(25, GridUnitType.Pixel);
+            typeRow.Height = new GridLength(25, GridUnitType.Pixel);
+            CurrentSession.thisFileDetailsGrid.RowDefinitions.Add(nameRow);
+            CurrentSession.thisFileDetailsGrid.RowDefinitions.Add(typeRow);
             Label thisFileNameLbl = new Label() { Content = "File Name:", VerticalAlignment = VerticalAlignment.Center };
             Grid.SetRow(thisFileNameLbl, 0);
             Grid.SetColumn(thisFileNameLbl, 0);
